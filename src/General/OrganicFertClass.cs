@@ -1,0 +1,21 @@
+using Google.Cloud.Firestore;
+using SQLite;
+
+namespace ZentaRa.AppPages.ModelClass.GeneralModelClass
+{
+    [FirestoreData]
+    public class OrganicFertClass
+    {
+        [FirestoreDocumentId]
+        public string DocumentId { get; set; }
+        [FirestoreProperty]
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
+        [FirestoreProperty]
+        public string OrganicFert { get; set; }
+        [FirestoreProperty]
+        public string Status { get; set; }
+        [FirestoreProperty]
+        public DateTime LastModify { get; set; }
+    }
+}

@@ -1,0 +1,46 @@
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.ApplicationModel;
+using System;
+using ClosedXML.Excel;
+using ZXing.Net.Maui;
+
+namespace ZentaRa.AppPages.Forms.FormsPages;
+public partial class MonitoringForagePage : ContentView
+{
+    private void OnBarcodeDetected(object sender, BarcodeDetectionEventArgs e)
+    {
+        Dispatcher.Dispatch(() =>
+        {
+            txtReference.Text = e.Results[0].Value;
+            Navigation.PopAsync();
+        });
+    }
+
+    private async void OnCaptureBarcodeClicked(object sender, EventArgs e)
+    {
+        try
+        {
+            // Verificar permisos de cámara
+            var status = await Permissions.CheckStatusAsync<Permissions.Camera>();
+            if (status != PermissionStatus.Granted)
+            {
+                status = await Permissions.RequestAsync<Permissions.Camera>();
+            }
+
+            if (status == PermissionStatus.Granted)
+            {
+                var previewPage = new BarcodeScannerPage();
+                previewPage.OnBarcodeScanned += OnBarcodeDetected;
+                await Navigation.PushAsync(previewPage);
+            }
+            else
+            {
+                await AppShell.Current.DisplayAlert("Permiso denegado", "Se requiere acceso a la cámara para escanear.", "OK");
+            }
+        }
+        catch (Exception ex)
+        {
+            await AppShell.Current.DisplayAlert("Error", $"Ocurrió un error al abrir la cámara: {ex.Message}", "OK");
+        }
+    }
+}

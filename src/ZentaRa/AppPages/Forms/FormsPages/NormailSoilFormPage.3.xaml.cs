@@ -1,0 +1,14 @@
+using ZentaRa.AppPages.Forms.FormsViewModel;
+using ZentaRa.Localization;
+
+namespace ZentaRa.AppPages.Forms.FormsPages;
+
+public partial class NormailSoilFormPage : ContentView
+{
+    private sealed partial class hm
+    {
+        public hm()
+        {
+        }
+    }
+}

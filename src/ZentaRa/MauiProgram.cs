@@ -1,0 +1,5 @@
+namespace ZentaRa;
+
+public static partial class MauiProgram
+{
+}

@@ -1,0 +1,10 @@
+using _Microsoft.Android.Resource.Designer;
+
+namespace ZentaRa;
+
+public class Resource : ResourceConstant
+{
+    public Resource() : base()
+    {
+    }
+}
