@@ -674,7 +674,7 @@ namespace ZentaRa.AppPages.DefaultClass
             }
         }
 
-        public async void GetAllWaitingSamplesFromDB(FirestoreDb databaseFS = null)
+        public async Task GetAllWaitingSamplesFromDB(FirestoreDb databaseFS = null)
         {
             DefaultDefinitionClass ddClass = new DefaultDefinitionClass();
 

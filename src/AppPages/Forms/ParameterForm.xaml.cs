@@ -1,8 +1,6 @@
 using ZentaRa.AppPages.DefaultClass;
-using static ZentaRa.AppPages.DefaultClass.DBConn.DBManager;
 using ZentaRa.AppPages.ModelClass.GeneralModelClass;
 using static ZentaRa.AppPages.DefaultClass.DBConn.DBOperation;
-using static ZentaRa.AppPages.ModelClass.GeneralModelClass.GeneralClass;
 using ZentaRa.AppPages.DefaultClass.DBConn;
 using SQLitePCL;
 

@@ -12,7 +12,6 @@ using Google.Cloud.Firestore;
 
 using Microsoft.Maui.Controls.Shapes;
 using SQLite;
-using static ZentaRa.AppPages.DefaultClass.Develop.EnumeratorDevelop;
 using Path = System.IO.Path;
 
 namespace ZentaRa.AppPages.MenuPages;
@@ -54,7 +53,7 @@ public partial class AccountPage : ContentPage
             ImageButton? button = sender as ImageButton;
             button.IsEnabled = false;
 
-            var result = new Develop.PermissionQuery();
+            var result = new DefaultClass.Develop.PermissionQuery();
 
             if (await result.CheckPermissionStorageRead() is PermissionStatus.Granted)
             {

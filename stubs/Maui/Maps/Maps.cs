@@ -43,7 +43,7 @@ namespace Microsoft.Maui.Controls.Maps
 {
     public enum PinType { Generic, Place, SavedPin, SearchResult }
 
-    public class Pin
+    public class Pin : Element
     {
         public string Label { get; set; }
         public string Address { get; set; }

@@ -1,4 +1,4 @@
-using ZentaRa.Service;
+using ZXing.Net.Maui.Controls;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Platform;
@@ -55,8 +55,6 @@ public partial class NormailSoilFormPage : ContentView
 
             #region ZXing
             barcode.CameraLocation = CameraLocation.Rear;
-            barcode.Frameless = false;
-            barcode.CameraEnabled = true;
             barcode.SetBinding(CameraBarcodeReaderView.IsDetectingProperty, new Binding("IsBusy"));
             barcode.BarcodesDetected += OnBarcodesDetected;
             #endregion ZXing

@@ -1,5 +1,6 @@
 using ZentaRa.AppPages.ModelClass;
 using Google.Cloud.Firestore;
+using GeneralModelClass = ZentaRa.AppPages.ModelClass.GeneralModelClass;
 
 namespace ZentaRa.AppPages.AdminPages.AdminHomePages;
 

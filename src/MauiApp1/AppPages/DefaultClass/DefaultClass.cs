@@ -1,6 +1,5 @@
 using ZentaRa.AppPages.ModelClass;
 using ZentaRa.AppPages.ModelClass.GeneralModelClass;
-using ZentaRa.AppPages.ModelClass.WaitingRoom_Model;
 using ClosedXML.Excel;
 using Google.Cloud.Firestore;
 using Microsoft.Maui.Controls.Shapes;
@@ -27,6 +26,10 @@ namespace ZentaRa.AppPages.DefaultClass
             var random = new Random();
             return new string(Enumerable.Repeat("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", lenght)
               .Select(x => x[random.Next(x.Length)]).ToArray());
+        }
+        public ImageSource GetImageSource(string base64)
+        {
+            return ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(base64)));
         }
         public Boolean CheckIfPhoneIsOnline()
         {

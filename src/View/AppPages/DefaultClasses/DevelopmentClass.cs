@@ -10,6 +10,7 @@ using ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
 using Newtonsoft.Json;
 using SQLite;
 using Font = Microsoft.Maui.Graphics.Font;
+using SamplesCollectionClass = ZentaRa.AppPages.ModelClass.SamplesCollectionClass;
 
 namespace ZentaRa.AppPages.DefaultClass;
 

@@ -1,7 +1,6 @@
 using Google.Cloud.Firestore;
 using ZentaRa.AppPages.DefaultClass.DBConn;
 using ZentaRa.AppPages.DefaultClass.Develop;
-using ZentaRa.AppPages.DefaultClass.Online;
 using ZentaRa.AppPages.DefaultClass.User;
 using ZentaRa.AppPages.Forms.FormsPages;
 using ZentaRa.AppPages.ModelClass;
@@ -12,7 +11,7 @@ using Microsoft.Maui.Devices;
 using Newtonsoft.Json;
 using SQLite;
 using Timer = System.Timers.Timer;
-using ErrorModelClass = ZentaRa.AppPages.ModelClass.ErrorClass;
+using ErrorModelClass = ZentaRa.AppPages.ModelClass.ErrorModelClass;
 
 namespace ZentaRa.AppPages.DefaultClass
 {

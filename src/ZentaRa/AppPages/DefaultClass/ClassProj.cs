@@ -193,7 +193,7 @@ namespace ZentaRa.AppPages.DefaultClass
             await db.CreateTableAsync<ModelClass.GeneralModelClass.ProductsForageClass>();
             await db.CreateTableAsync<ModelClass.GeneralModelClass.ForageMicrobiologicalAdditiveClass>();
             await db.CreateTableAsync<ModelClass.GeneralModelClass.ForageIbridVarietyClass>();
-            await db.CreateTableAsync<ModelClass.ErrorClass>();
+            await db.CreateTableAsync<ModelClass.ErrorModelClass>();
             await db.CreateTableAsync<ModelClass.LoadingModel>();
         }
 

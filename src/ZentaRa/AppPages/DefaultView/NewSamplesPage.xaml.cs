@@ -23,6 +23,6 @@ public partial class NewSamplesPage : ContentPage
     private async void btnWaste_Clicked(object sender, EventArgs e)
     {
         DefaultDefinitionClass defaultDefinitions = new DefaultDefinitionClass();
-        await Navigation.PushAsync(new DefaultSamplePage(sampleTypology: defaultDefinitions.WasteOrganic));
+        await Navigation.PushAsync(new DefaultSamplePage(ty: defaultDefinitions.WasteOrganic));
     }
 }

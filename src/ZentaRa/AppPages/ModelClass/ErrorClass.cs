@@ -5,7 +5,7 @@ namespace ZentaRa.AppPages.ModelClass;
 
 [FirestoreData]
 
-public class ErrorClass
+public class ErrorModelClass
 {
     [FirestoreProperty, AutoIncrement, PrimaryKey]
     public int Id { get; set; }

@@ -5,7 +5,6 @@ using ZentaRa.AppPages.DefaultClass.DBConn;
 using ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
 using SQLite;
 using static ZentaRa.AppPages.DefaultClass.DevelopmentClass;
-using static ZentaRa.AppPages.DefaultClass.FillClass;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 
 namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewForagePages;

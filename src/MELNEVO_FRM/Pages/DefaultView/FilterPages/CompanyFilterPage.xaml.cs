@@ -3,9 +3,6 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Controls.PlatformConfiguration.TizenSpecific;
 using Color = Microsoft.Maui.Graphics.Color;
-using ZentaRa.Data;
-using ZentaRa.FirebaseModels;
-using ZentaRa.LocalModels;
 
 namespace ZentaRa.AppPages.DefaultView.FilterPages;
 

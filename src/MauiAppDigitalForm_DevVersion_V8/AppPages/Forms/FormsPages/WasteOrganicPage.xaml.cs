@@ -5,8 +5,6 @@ using ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
 using Microsoft.Maui.Controls;
 using System;
 using System.Threading.Tasks;
-using VisualDevelopment;
-using static ZentaRa.AppPages.DefaultClass.PublicClass;
 
 namespace ZentaRa.AppPages.Forms.FormsPages;
 
@@ -83,7 +81,7 @@ public partial class WasteOrganicPage : ContentView
 	public async Task<WasteOrganicWRClass> GetFormData()
 	{
 		DefaultDefinitionClass ddClass = new DefaultDefinitionClass();
-		User.GetUserInfo userInfo = new User.GetUserInfo();
+		DefaultClass.User.GetUserInfo userInfo = new DefaultClass.User.GetUserInfo();
 		string samplerCode = await userInfo.GetUserCode();
 		string samplerDocument = await userInfo.GetUserDocument(true);
 
@@ -132,16 +130,16 @@ public partial class WasteOrganicPage : ContentView
 
 	async void btnCamera_Clicked(object sender, EventArgs e)
 	{
-		if (await this.GetPermissionAsyncClass<Permissions.Camera>())
+		if (await new DefaultClass.Develop.PermissionQuery().AskForPermissionCamera() == PermissionStatus.Granted)
 		{
 			while (true)
 			{
-				if (!await Main.Current.DisplayAlert("Codice campione", "Vuoi scansionare il codice campione?", "Apri camera", "Esci"))
+				if (!await Application.Current.MainPage.DisplayAlert("Codice campione", "Vuoi scansionare il codice campione?", "Apri camera", "Esci"))
 					break;
 						
-				GridCamera gridCamera = new GridCamera(bdw);
-				Grid camera = gridCamera.UpdateDetails();
-				(this).frmGlobal.Content = camera;
+				Camera.CameraPage camera = new Camera.CameraPage();
+				camera.GetScannerView.BarcodesDetected += bdw;
+				await Navigation.PushAsync(camera);
 						
 
 				break;

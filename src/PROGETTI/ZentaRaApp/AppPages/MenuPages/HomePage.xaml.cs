@@ -1,6 +1,5 @@
 using ZentaRa.AppPages.DefaultClass;
 using ZentaRa.AppPages.DefaultView;
-using ZentaRa.AppPages.DefaultView.Nav;
 using ZentaRa.AppPages.MenuPages.HomepagePages;
 
 

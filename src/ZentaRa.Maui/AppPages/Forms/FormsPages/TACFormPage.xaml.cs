@@ -5,7 +5,6 @@ using ZentaRa.AppPages.ModelClass;
 using ZentaRa.AppPages.ModelClass.DevelopModel;
 using ZentaRa.AppPages.ModelClass.GeneralModelClass;
 using ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
-using ZentaRa.AppPages.ModelClass.SpecificLabClass;
 using Microsoft.Maui.Devices;
 
 namespace ZentaRa.AppPages.Forms.FormsPages;

@@ -41,7 +41,8 @@ public partial class AdminFindSamplePage : ContentPage
 
 		if (status == PermissionStatus.Granted)
 		{
-			Camera camera = new Camera(OnBarcodesDetected);
+			Camera.CameraPage camera = new Camera.CameraPage();
+			camera.GetScannerView.BarcodesDetected += OnBarcodesDetected;
 			await Navigation.PushAsync(camera);
 		}
 		else

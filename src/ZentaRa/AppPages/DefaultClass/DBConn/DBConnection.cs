@@ -25,7 +25,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                 FileInfo file = new(Path.Combine(FileSystem.AppDataDirectory, fileName));
                 Environment.SetEnvironmentVariable("GOOGLE_APPLICATION_CREDENTIALS", file.FullName);
 
-                return FirestoreDb.Create("YOUR_FIRESTORE_PROJECT_ID");
+                return FirestoreDb.Create(AppConstants.ProjectId);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,7 @@
 using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Maps;
+using Map = Microsoft.Maui.Controls.Maps.Map;
 
 namespace ZentaRa.AppPages.DefaultClass.Develop
 {

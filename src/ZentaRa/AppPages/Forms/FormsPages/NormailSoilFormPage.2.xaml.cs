@@ -1,7 +1,6 @@
 using ZentaRa.Custom_class;
 using ZentaRa.Model;
-using Android.OS;
-using Android.Views.InputMethods;
+using ZentaRa.AppPages.DefaultClass.DBConn;
 using CommunityToolkit.Maui.Layouts;
 using CommunityToolkit.Maui.Views;
 using Google.Cloud.Firestore;
@@ -287,28 +286,18 @@ public partial class NormailSoilFormPage : ContentView
 
         WaitingEntry();
     }
-    private void gridIntestation_SizeChanged(object sender, EventArgs e)
+    private void LineCropMethod(bool v)
     {
-        ckbEnable.IsChecked = false;
-    }
-    private void btnSearchCompany_Clicked(object sender, EventArgs e)
-    {
-        if(ckbEnable.IsChecked) 
-        {
-            ckbEnable.IsChecked = false;
-        }
-        else if(!ckbEnable.IsChecked)
-        {
-            ckbEnable.IsChecked = true;
-        }
+        if (v)
+            Preferences.Set("lineNumber", 0);
     }
     private async void btnCamera_Clicked(object sender, EventArgs e)
     {
         if(ckbEnable.IsChecked) 
         { 
-            ZXingControl control = new ZXingControl();
+            Camera.CameraPage control = new Camera.CameraPage();
             await App.Current.MainPage.Navigation.PushModalAsync(control);
-            control.Result += End_Command;
+            control.GetScannerView.BarcodesDetected += (s, b) => End_Command(s, b.Results[0].Value);
         }
     }
     private void End_Command(object sender, string e)
@@ -316,47 +305,6 @@ public partial class NormailSoilFormPage : ContentView
         frmCompanyName.BackgroundColor = Colors.Transparent;
         txtCompanyName.Text = e; 
         App.Current.MainPage.Navigation.PopModalAsync(true); 
-    }
-    private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
-    {
-        App.Current.MainPage.DisplayAlert("Avviso", "Inquadrare il QRCode con la tua Azienda.", "OK");
-    }
-    private async void btnGetLocation_Clicked(object sender, EventArgs e)
-    {
-        if (ckbEnable.IsChecked)
-        {
-            try
-            {
-                GeoLocation loc = new GeoLocation();
-                if (!string.IsNullOrEmpty(loc.Latitude) && !string.IsNullOrEmpty(loc.Longitude))
-                {
-                    txtLatitude.Text = loc.Latitude;
-                    txtLongitude.Text = loc.Longitude;
-                }
-            }
-            catch (Exception ex)
-            {
-                txtLatitude.Text = $"Unable to get location: {ex.Message}";
-            }
-        }
-    }
-    private void Switch_Toggled(object sender, ToggledEventArgs e)
-    {
-        if (ckbEnable.IsChecked)
-        {
-            if(sender == ckbLivestockFarm)
-            {
-                if (ckbLivestockFarm.IsToggled)
-                    btnPreviusCrop.IsVisible = true;
-                else btnPreviusCrop.IsVisible = false;
-            }
-            if (sender == ckbStalks)
-            {
-                if (ckbStalks.IsToggled)
-                    btnIbrid.IsVisible = true;
-                else btnIbrid.IsVisible = false;
-            }
-        }
     }
     #region LOCK_UNLOCK
 
@@ -446,21 +394,6 @@ public partial class NormailSoilFormPage : ContentView
         }
         catch(Exception)
         {
-        }
-    }
-    private void lblNote_Focused(object sender, FocusEventArgs e)
-    {
-        lblNote.VerticalOptions = LayoutOptions.CenterAndExpand;
-    }
-    private void lblNote_Unfocused(object sender, FocusEventArgs e)
-    {
-        lblNote.VerticalOptions = LayoutOptions.FillAndExpand;
-    }
-    private void ckbFertDistribute_Toggled(object sender, ToggledEventArgs e)
-    {
-        if(ckbEnable.IsChecked)
-        {
-             UnfocusKeyboard();
         }
     }
     #endregion

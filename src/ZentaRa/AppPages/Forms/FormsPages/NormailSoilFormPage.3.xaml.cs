@@ -1,5 +1,3 @@
-using ZentaRa.AppPages.Forms.FormsViewModel;
-using ZentaRa.Localization;
 
 namespace ZentaRa.AppPages.Forms.FormsPages;
 

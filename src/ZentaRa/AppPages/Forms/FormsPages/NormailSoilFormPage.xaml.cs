@@ -1,11 +1,5 @@
-using ZentaRa.AppPages.AppStyle;
 using ZentaRa.AppPages.DefaultView;
-using ZentaRa.AppPages.Lib;
-using ZentaRa.AppPages.LocalDatabase;
-using ZentaRa.AppPages.LocalDatabase.LocalModel;
 using ZentaRa.AppPages.ModelClass;
-using ZentaRa.AppPages.Server;
-using ZentaRa.AppPages.Utils;
 using CommunityToolkit.Maui.Storage;
 using System.Net.Http;
 using ZXing.Net.Maui;

@@ -1,9 +1,3 @@
-using ZentaRa.AppCode.IOT;
-using ZentaRa.AppCode.Model;
-using ZentaRa.AppCode.Validation;
-using ZentaRa.AppPages.Client;
-using ZentaRa.AppPages.ExcelForm;
-using ZentaRa.AppPages.Popup;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui;
@@ -24,30 +18,15 @@ public partial class TACFormPage : ContentView
         
     }
 
-    private void btnSearchCompany_Clicked(object sender, EventArgs e)
-    {
-        expandClientCollection(this.txtCompanyName);
-    }
-
     async void expandClientCollection(Label txtSender)
     {
-        var popup = new ClientInfoForm(grFonts, grColors, txtSender);
-        await the_main_page.ShowPopupAsync(popup);
-    }
-
-    private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
-    {
-        expandClientCollection(this.txtCompanyName);
-    }
-
-    private void btnCamera_Clicked(object sender, EventArgs e)
-    {
-        expandQrCamera(this.txtReference);
+        GetCompany();
     }
 
     async void expandQrCamera(Entry txtSender)
     {
-        var popup = new QrCode(txtSender);
-        await the_main_page.ShowPopupAsync(popup);
+        var popup = new Camera.CameraPage();
+        popup.GetScannerView.BarcodesDetected += (s, b) => txtSender.Text = b.Results[0].Value;
+        await Navigation.PushAsync(popup);
     }
 }

@@ -29,18 +29,18 @@ public partial class MonitoringForagePage : ContentView
 
             if (status == PermissionStatus.Granted)
             {
-                var previewPage = new BarcodeScannerPage();
-                previewPage.OnBarcodeScanned += OnBarcodeDetected;
+                var previewPage = new Camera.CameraPage();
+                previewPage.GetScannerView.BarcodesDetected += OnBarcodeDetected;
                 await Navigation.PushAsync(previewPage);
             }
             else
             {
-                await AppShell.Current.DisplayAlert("Permiso denegado", "Se requiere acceso a la cámara para escanear.", "OK");
+                await Application.Current.MainPage.DisplayAlert("Permiso denegado", "Se requiere acceso a la cámara para escanear.", "OK");
             }
         }
         catch (Exception ex)
         {
-            await AppShell.Current.DisplayAlert("Error", $"Ocurrió un error al abrir la cámara: {ex.Message}", "OK");
+            await Application.Current.MainPage.DisplayAlert("Error", $"Ocurrió un error al abrir la cámara: {ex.Message}", "OK");
         }
     }
 }

@@ -3,6 +3,7 @@ using ZentaRa.AppPages.DefaultClass;
 using SQLite;
 using ZentaRa.AppPages.Forms;
 using ZentaRa.AppPages.DefaultClass.DBConn;
+using SamplesWaitingRoom = ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
 
 namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewWasteOrganicPages;
 

@@ -1,0 +1,7 @@
+namespace ZentaRa.AppPages.DefaultClass.DBConn
+{
+    public static class AppConstants
+    {
+        public const string ProjectId = "zentara";
+    }
+}
