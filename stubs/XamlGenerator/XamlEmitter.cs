@@ -21,7 +21,7 @@ namespace Maui.XamlGenerator
         private static readonly SymbolDisplayFormat Fq = SymbolDisplayFormat.FullyQualifiedFormat;
 
         private readonly Compilation _comp;
-        private readonly string _path;
+        private string _path; // the file being read (switches to a merged ResourceDictionary's file while it is read)
         private readonly string _text;
         private readonly Action<Diagnostic> _report;
 
@@ -35,11 +35,18 @@ namespace Maui.XamlGenerator
         private XElement _root;
 
         private readonly Dictionary<string, string[]> _classRoots;
+        private readonly Dictionary<string, string> _dictionaries; // normalized path → text of XAML files without x:Class
+        /// <summary>x:Key → (local variable, type) of the resources emitted so far and in scope, for {StaticResource}.</summary>
+        private Dictionary<string, Tuple<string, ITypeSymbol>> _resources = new Dictionary<string, Tuple<string, ITypeSymbol>>();
+        private readonly HashSet<string> _loading = new HashSet<string>(StringComparer.OrdinalIgnoreCase); // Source files being read (cycles)
 
-        public XamlEmitter(Compilation comp, string path, string text, Action<Diagnostic> report, Dictionary<string, string[]> classRoots)
+        public XamlEmitter(Compilation comp, string path, string text, Action<Diagnostic> report, Dictionary<string, string[]> classRoots,
+            Dictionary<string, string> dictionaries)
         {
-            _comp = comp; _path = path; _text = text; _report = report; _classRoots = classRoots;
+            _comp = comp; _path = path; _text = text; _report = report; _classRoots = classRoots; _dictionaries = dictionaries;
         }
+
+        internal static string NormalizePath(string path) => System.IO.Path.GetFullPath(path).Replace('\\', '/');
 
         /// <summary>{ x:Class, root xmlns, root element name } of a XAML text, or null.</summary>
         public static string[] ReadRoot(string text)
@@ -328,6 +335,11 @@ namespace Maui.XamlGenerator
             int dot = ln.IndexOf('.');
             string ownerName = ln.Substring(0, dot);
             string propName = ln.Substring(dot + 1);
+            if (propName == "Resources" && FindProperty(type, propName)?.Type.Name == "ResourceDictionary")
+            {
+                EmitResources(expr + ".Resources", pe, scope);
+                return;
+            }
             if (IgnoredPropertyElements.Contains(propName)) return;
             var ownerType = ResolveType(pe.Name.NamespaceName, ownerName, pe);
             var prop = FindProperty(type, propName);
@@ -439,6 +451,8 @@ namespace Maui.XamlGenerator
             _types[content] = contentType;
 
             var saved = _sb;
+            var savedResources = _resources; // resources declared inside the template's lambda stay inside it
+            _resources = new Dictionary<string, Tuple<string, ITypeSymbol>>(_resources);
             int savedIndent = _indent;
             _sb = new StringBuilder();
             _indent = savedIndent + 1;
@@ -447,6 +461,7 @@ namespace Maui.XamlGenerator
             Line("return " + _vars[content] + ";");
             string inner = _sb.ToString();
             _sb = saved;
+            _resources = savedResources;
             _indent = savedIndent;
             string pad = new string(' ', savedIndent * 4);
             return "new " + dt + "(() =>\n" + pad + "{\n" + inner + pad + "})";
@@ -466,6 +481,127 @@ namespace Maui.XamlGenerator
             if (value == null) { Report(Diagnostics.Skipped, chosen ?? onPlatform, "<On> without Value"); return null; }
             if (Markup.IsMarkup(value)) return null;
             return Literal(Markup.Unescape(value), target, propName, onPlatform);
+        }
+
+        // ------------------------------------------------------------------ resources
+
+        /// <summary>Fills the ResourceDictionary <paramref name="dict"/> with the keyed items of a Resources property element or a
+        /// ResourceDictionary (wrapper, MergedDictionaries, Source). Unkeyed items (implicit styles) are ignored.</summary>
+        private void EmitResources(string dict, XElement container, Scope scope)
+        {
+            foreach (var item in container.Elements())
+            {
+                bool isDict = item.Name == XName.Get("ResourceDictionary", MauiNs);
+                if (item.Name.LocalName == "ResourceDictionary.MergedDictionaries")
+                    foreach (var merged in item.Elements()) EmitMerged(dict, merged, scope);
+                else if (isDict && item.Attribute("Source") != null) EmitMerged(dict, item, scope);
+                else if (isDict) EmitResources(dict, item, scope);
+                else if (XAttr(item, "Key") is string key)
+                {
+                    var v = ResourceValue(item, scope);
+                    if (v == null) continue;
+                    Line(dict + "[" + Str(key) + "] = " + v.Item1 + ";");
+                    _resources[key] = v;
+                }
+            }
+        }
+
+        /// <summary>A merged dictionary: its inline items, or the keyed items of the XAML file named by Source (relative to this file).</summary>
+        private void EmitMerged(string dict, XElement rd, Scope scope)
+        {
+            if (rd.Name != XName.Get("ResourceDictionary", MauiNs)) { Report(Diagnostics.Skipped, rd, "merged " + rd.Name.LocalName); return; }
+            var rdType = ResolveType(MauiNs, "ResourceDictionary", rd);
+            string v = "__e" + (++_counter).ToString(CultureInfo.InvariantCulture);
+            Line("var " + v + " = new " + rdType.ToDisplayString(Fq) + "();");
+            var source = rd.Attribute("Source")?.Value.Split(';')[0].Trim();
+            if (source == null) EmitResources(v, rd, scope);
+            else
+            {
+                Line(v + ".Source = " + Str(source) + ";");
+                string file = NormalizePath(source.StartsWith("/")
+                    ? source.Substring(1) : System.IO.Path.Combine(System.IO.Path.GetDirectoryName(_path) ?? "", source));
+                if (!_dictionaries.ContainsKey(file))
+                    file = _dictionaries.Keys.FirstOrDefault(k => k.EndsWith("/" + source.TrimStart('/'), StringComparison.OrdinalIgnoreCase));
+                if (file == null || !_loading.Add(file)) { Report(Diagnostics.Parse, rd, "ResourceDictionary Source '" + source + "' is not a XAML file without x:Class among the AdditionalFiles (or includes itself)"); return; }
+                XDocument doc;
+                try { doc = XDocument.Parse(_dictionaries[file], LoadOptions.SetLineInfo); }
+                catch (XmlException ex) { _report(Diagnostic.Create(Diagnostics.Parse, Diagnostics.At(file, ex.LineNumber, ex.LinePosition), ex.Message)); return; }
+                var savedPath = _path;
+                _path = file;
+                EmitResources(v, doc.Root, scope);
+                _path = savedPath;
+                _loading.Remove(file);
+            }
+            Line(dict + ".MergedDictionaries.Add(" + v + ");");
+        }
+
+        /// <summary>Declares a local holding the value of a keyed resource; returns it and its type, or null when skipped.</summary>
+        private Tuple<string, ITypeSymbol> ResourceValue(XElement item, Scope scope)
+        {
+            if (item.Name == XName.Get("Style", MauiNs)) return StyleValue(item, scope);
+            var kind = KindOf(item);
+            Tuple<string, ITypeSymbol> value;
+            if (kind == Kind.Object)
+            {
+                var t = ResolveElementType(item, report: true);
+                if (t == null) return null;
+                var text = item.HasElements ? "" : item.Value.Trim();
+                if (text.Length == 0)
+                {
+                    _types[item] = t;
+                    _vars[item] = "__e" + (++_counter).ToString(CultureInfo.InvariantCulture);
+                    Line("var " + _vars[item] + " = new " + t.ToDisplayString(Fq) + "();");
+                    Configure(item, scope);
+                    return Tuple.Create(_vars[item], (ITypeSymbol)t);
+                }
+                var lit = Literal(text, t, XAttr(item, "Key"), item); // <Color x:Key="Primary">#0077BE</Color>
+                value = lit == null ? null : Tuple.Create(lit, (ITypeSymbol)t);
+            }
+            else if (kind == Kind.Primitive || kind == Kind.Template)
+                value = ValueOf(item, _comp.GetSpecialType(SpecialType.System_Object), XAttr(item, "Key"), scope);
+            else { Report(Diagnostics.Skipped, item, "resource " + item.Name.LocalName); return null; }
+            if (value == null) return null;
+            string v = "__e" + (++_counter).ToString(CultureInfo.InvariantCulture);
+            Line(value.Item2.ToDisplayString(Fq) + " " + v + " = " + value.Item1 + ";");
+            return Tuple.Create(v, value.Item2);
+        }
+
+        /// <summary>&lt;Style TargetType&gt; with its Setters: Setter.Property is the target type's static XProperty,
+        /// Setter.Value the literal (or {StaticResource}, {x:Static} ...) converted to the property's type.</summary>
+        private Tuple<string, ITypeSymbol> StyleValue(XElement style, Scope scope)
+        {
+            var styleType = ResolveType(MauiNs, "Style", style);
+            var setterType = ResolveType(MauiNs, "Setter", style);
+            var tt = style.Attribute("TargetType")?.Value.Trim();
+            if (tt != null && Markup.IsMarkup(tt)) tt = Markup.Parse(tt)?.Positional.FirstOrDefault() as string; // {x:Type Button}
+            var target = tt == null ? null : ResolvePrefixedType(tt, style);
+            if (target == null) { Report(Diagnostics.UnresolvedType, style, tt ?? "(no TargetType)", "Style.TargetType"); return null; }
+            string v = "__e" + (++_counter).ToString(CultureInfo.InvariantCulture);
+            Line("var " + v + " = new " + styleType.ToDisplayString(Fq) + "(typeof(" + target.ToDisplayString(Fq) + "));");
+            foreach (var attr in style.Attributes())
+                if (!attr.IsNamespaceDeclaration && attr.Name.NamespaceName.Length == 0 && attr.Name.LocalName != "TargetType")
+                    SetAttribute(style, v, styleType, attr, scope); // ApplyToDerivedTypes, CanCascade, BasedOn, Class
+            foreach (var setter in style.Elements().SelectMany(e => e.Name.LocalName == "Style.Setters" ? e.Elements() : new[] { e }))
+            {
+                if (setter.Name.LocalName != "Setter") { Report(Diagnostics.Skipped, setter, "Style content " + setter.Name.LocalName); continue; }
+                string prop = setter.Attribute("Property")?.Value.Trim(), value = setter.Attribute("Value")?.Value;
+                if (prop == null || value == null) { Report(Diagnostics.Skipped, setter, "Setter without Property or Value attribute"); continue; }
+                var owner = target;
+                int dot = prop.LastIndexOf('.');
+                if (dot > 0) { owner = ResolvePrefixedType(prop.Substring(0, dot), setter); prop = prop.Substring(dot + 1); }
+                var bp = owner == null ? null : FindBindableField(owner, prop);
+                var propType = owner == null ? null : FindProperty(owner, prop)?.Type ?? FindStaticSetter(owner, prop)?.Parameters[1].Type;
+                if (bp == null || propType == null) { Report(Diagnostics.UnknownMember, setter, (owner ?? target).ToDisplayString(), prop + "Property"); continue; }
+                string lit;
+                if (Markup.IsMarkup(value))
+                {
+                    var m = Markup.Parse(value);
+                    lit = m == null || IsBinding(m) ? null : MarkupValue(m, propType, prop, scope, setter);
+                }
+                else lit = Literal(Markup.Unescape(value), propType, prop, setter);
+                if (lit != null) Line(v + ".Setters.Add(new " + setterType.ToDisplayString(Fq) + " { Property = " + bp + ", Value = " + lit + " });");
+            }
+            return Tuple.Create(v, (ITypeSymbol)styleType);
         }
 
         // ------------------------------------------------------------------ attributes
@@ -593,8 +729,16 @@ namespace Maui.XamlGenerator
                     if (v is string s) return Literal(s, target, propName, at);
                     return null;
                 }
+                case "StaticResource":
+                {
+                    // only a resource emitted earlier in this file; others (e.g. application resources used by a page) are skipped
+                    var key = (m.Positional.FirstOrDefault() ?? m.Get("Key")) as string;
+                    if (key == null || !_resources.TryGetValue(key.Trim(), out var r)) return null;
+                    var conv = _comp.ClassifyCommonConversion(r.Item2, target);
+                    return conv.IsIdentity ? r.Item1 : conv.IsImplicit ? "((" + target.ToDisplayString(Fq) + ")" + r.Item1 + ")" : null;
+                }
                 default:
-                    // StaticResource, DynamicResource, AppThemeBinding, TemplateBinding, custom extensions: ignored
+                    // DynamicResource, AppThemeBinding, TemplateBinding, custom extensions: ignored
                     return null;
             }
         }

@@ -21,9 +21,12 @@ namespace Maui.XamlGenerator
             // x:Class → root element (xmlns, name) of every XAML file, so that a page used as an element in another
             // XAML file (e.g. <local:HomePage> in a TabbedPage) gets its XAML base type even if its code-behind omits it.
             var roots = xamls.Select((x, ct) => XamlEmitter.ReadRoot(x.Text)).Where(r => r != null).Collect();
+            // XAML files without x:Class (ResourceDictionaries such as Colors.xaml), for <ResourceDictionary Source="...">.
+            var dictionaries = xamls.Where(x => x.Text != null && XamlEmitter.ReadRoot(x.Text) == null).Collect();
 
-            context.RegisterSourceOutput(xamls.Combine(context.CompilationProvider).Combine(roots), (spc, triple) =>
+            context.RegisterSourceOutput(xamls.Combine(context.CompilationProvider).Combine(roots).Combine(dictionaries), (spc, quad) =>
             {
+                var triple = quad.Left;
                 var pair = triple.Left;
                 var input = pair.Left;
                 if (input.Text == null) return;
@@ -31,7 +34,9 @@ namespace Maui.XamlGenerator
                 {
                     var classRoots = new Dictionary<string, string[]>();
                     foreach (var r in triple.Right) classRoots[r[0]] = r;
-                    var emitter = new XamlEmitter(pair.Right, input.Path, input.Text, spc.ReportDiagnostic, classRoots);
+                    var dicts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (var d in quad.Right) dicts[XamlEmitter.NormalizePath(d.Path)] = d.Text;
+                    var emitter = new XamlEmitter(pair.Right, input.Path, input.Text, spc.ReportDiagnostic, classRoots, dicts);
                     string className;
                     var source = emitter.Emit(out className);
                     if (source == null) return;

@@ -10,8 +10,8 @@ public class ElementTemplate
 {
     public Func<object> LoadTemplate { get; set; }
 
-    /// <summary>Builds a new copy of the template's content.</summary>
-    public object CreateContent() => LoadTemplate?.Invoke() ?? throw new InvalidOperationException("LoadTemplate should not be null");
+    /// <summary>Builds a new copy of the template's content (null for an empty template such as XAML's &lt;DataTemplate /&gt;).</summary>
+    public object CreateContent() => LoadTemplate != null ? LoadTemplate() : throw new InvalidOperationException("LoadTemplate should not be null");
 }
 
 public class DataTemplate : ElementTemplate
@@ -78,23 +78,26 @@ public abstract class ItemsView : View
         {
             if (Grouped && item is IEnumerable group and not string)
             {
-                if (GroupHeaderTemplateUsed != null) _headerViews.Add(Build(GroupHeaderTemplateUsed, item));
+                if (GroupHeaderTemplateUsed != null) Build(_headerViews, GroupHeaderTemplateUsed, item);
                 if (group is INotifyCollectionChanged g) { g.CollectionChanged += SourceCollectionChanged; _watched.Add(g); }
-                foreach (var child in group.Cast<object>().ToList()) _itemViews.Add(Build(ItemTemplate, child));
+                foreach (var child in group.Cast<object>().ToList()) Build(_itemViews, ItemTemplate, child);
             }
-            else _itemViews.Add(Build(ItemTemplate, item));
+            else Build(_itemViews, ItemTemplate, item);
         }
         OnItemsRebuilt();
     }
 
     internal virtual void OnItemsRebuilt() { }
 
-    View Build(DataTemplate template, object item)
+    /// <summary>Adds the view built for the item, unless the template is empty (its content null).</summary>
+    void Build(List<View> into, DataTemplate template, object item)
     {
-        View view = template == null ? new Label { Text = item?.ToString() } : template.CreateContent() as View ?? new Label { Text = item?.ToString() };
+        var content = template == null ? null : template.CreateContent();
+        if (template != null && content == null) return;
+        View view = content as View ?? new Label { Text = item?.ToString() };
         view.BindingContext = item;
         Adopt(view);
-        return view;
+        into.Add(view);
     }
 
     void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
