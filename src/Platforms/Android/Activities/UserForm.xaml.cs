@@ -223,7 +223,7 @@ public partial class UserForm : ContentPage
                     }
                 }
 
-				if(!tempUserList.Contains(credentialClass.DocumentId))
+				if(!isNew && !tempUserList.Contains(credentialClass.DocumentId))
 				{
 					tempUserList = string.IsNullOrEmpty(tempUserList) ? credentialClass.DocumentId : credentialClass.DocumentId + ddClass.Separetor + tempUserList;
                 }
@@ -258,7 +258,10 @@ public partial class UserForm : ContentPage
                             }
 							else
 							{
-								ifIsSuccess = true;
+								credentialClass.DocumentId = userDBClass.User_Document = ifIsSuccess2;
+								userDBClass.User_Can_Load = string.IsNullOrEmpty(tempUserList) ? ifIsSuccess2 : ifIsSuccess2 + ddClass.Separetor + tempUserList;
+								userDBClass.DocumentId = documentOfDB;
+								ifIsSuccess = await dBOperation.UpdateDataInDB(userDBClass, dBDefinition.UserCollection, documentOfDB);
 							}
 						}
 						else
