@@ -39,7 +39,7 @@ public partial class AdminCompanyFilter : ContentPage
             string result = txtQuery.Text;
             if (pckType.SelectedItem.ToString() == "Sampler_Code")
             {
-                result = result.Split("(")[0];
+                result = result.Split("(")[1].TrimEnd(')');
             }
             ckbResult.ClassId = pckType.SelectedItem.ToString() + defaultDefinitionClass.Separetor + result;
             ckbResult.IsChecked = !ckbResult.IsChecked;
