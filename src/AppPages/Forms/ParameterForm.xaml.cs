@@ -46,7 +46,10 @@ public partial class ParameterForm : ContentPage
 
         }
         else
+        {
             collectionName = parameter;
+            verticalStack.IsVisible = parameter == new DBDefinition().ForageProductCollection;
+        }
     }
 
     private async void btnSave_Clicked(object sender, EventArgs e)
@@ -60,51 +63,52 @@ public partial class ParameterForm : ContentPage
 
             if (string.IsNullOrEmpty(documentID))
             {
+                string status = new DefaultDefinitionClass().Status_Active;
                 if (collectionName == dBDefinition.ForageProductCollection)
                 {
-                    ProductsForageClass pForageC = new ProductsForageClass { Product = txtValue.Text, ProductCode = txtValueCode.Text, Can_Nutri = swcNutri.IsToggled, Can_Tox = swcTox.IsToggled, Can_Biogas = swcBiogas.IsToggled, Can_DigNDF= swcDig.IsToggled, Can_Minerals = swcMinerals.IsToggled, Can_Nitrates = swcNitrates.IsToggled, Can_Sieving = swcSieving.IsToggled, LastModify= DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Id = 0 };
+                    ProductsForageClass pForageC = new ProductsForageClass { Product = txtValue.Text, ProductCode = txtValueCode.Text, Can_Nutri = swcNutri.IsToggled, Can_Tox = swcTox.IsToggled, Can_Biogas = swcBiogas.IsToggled, Can_DigNDF= swcDig.IsToggled, Can_Minerals = swcMinerals.IsToggled, Can_Nitrates = swcNitrates.IsToggled, Can_Sieving = swcSieving.IsToggled, LastModify= DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Id = 0, Status = status };
                     string id = await dBOperation.SetDataToDB(pForageC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.ForageIbridVarietyCollection)
                 {
-                    ForageIbridVarietyClass FIVC = new ForageIbridVarietyClass { IbridVariety = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    ForageIbridVarietyClass FIVC = new ForageIbridVarietyClass { IbridVariety = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(FIVC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.ForageMicrobiologicalAdditiveCollection)
                 {
-                    ForageMicrobiologicalAdditiveClass FMAC = new ForageMicrobiologicalAdditiveClass { Additive = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    ForageMicrobiologicalAdditiveClass FMAC = new ForageMicrobiologicalAdditiveClass { Additive = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(FMAC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.SoilCropCollection)
                 {
-                    CropClass CC = new CropClass { Crop = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    CropClass CC = new CropClass { Crop = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(CC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.SoilIbridCollection)
                 {
-                    IbridClass IC = new IbridClass { Ibrid = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    IbridClass IC = new IbridClass { Ibrid = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(IC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.SoilOrganicFertCollection)
                 {
-                    OrganicFertClass OFC = new OrganicFertClass { OrganicFert = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    OrganicFertClass OFC = new OrganicFertClass { OrganicFert = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(OFC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.SoilOrganicFertFrequencyCollection)
                 {
-                    OrganicFertFrequencyClass OFC = new OrganicFertFrequencyClass { Frequency = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    OrganicFertFrequencyClass OFC = new OrganicFertFrequencyClass { Frequency = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(OFC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
                 else if (collectionName == dBDefinition.SoilOrganicFertPeriodCollection)
                 {
-                    OrganicFertPeriodClass OFC = new OrganicFertPeriodClass { Period = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) };
+                    OrganicFertPeriodClass OFC = new OrganicFertPeriodClass { Period = txtValue.Text, Id = 0, LastModify = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc), Status = status };
                     string id = await dBOperation.SetDataToDB(OFC, collectionName);
                     success = !string.IsNullOrEmpty(id);
                 }
@@ -120,7 +124,7 @@ public partial class ParameterForm : ContentPage
                     Dictionary<string, object> pairs = new Dictionary<string, object> { { dBDefinition.LastModify, DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Utc) }, { dBDefinition.Status, DDC.Status_Active } };
                     for (int i = 0; i < parArr.Length; i++)
                     {
-                        pairs.Add(parArr[i], valuesArr[i]);
+                        pairs.Add(parArr[i], parArr[i].StartsWith("Can_") ? bool.Parse(valuesArr[i]) : valuesArr[i]);
                     }
 
                     success = await dBOperation.UpdateParameterInDB(collectionName, documentID, pairs);
