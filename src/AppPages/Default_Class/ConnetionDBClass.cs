@@ -281,11 +281,11 @@ namespace ZentaRa.AppPages.DefaultClass
                 CredentialAdapter credentialAdapter = new CredentialAdapter();
                 credentialDB = credentialAdapter.ConvertCredentialInCredential(credentialDB, credentialClass);
 
-                sqliteDBClass.UpdateData(db, credentialDB);
+                await db.UpdateAsync(credentialDB);
             }
             else
             {
-                sqliteDBClass.InsertData(db, credentialClass);
+                await db.InsertAsync(credentialClass);
             }
             return true;
         }
