@@ -75,4 +75,15 @@ public sealed class Device : IDisposable
     {
         try { Directory.Delete(Root, true); } catch (IOException) { }
     }
+
+    /// <summary>The rows of one table of the phone's SQLite file.</summary>
+    public List<T> Rows<T>() where T : new()
+    {
+        using var db = new SQLite.SQLiteConnection(Path.Combine(Root, "data", "InternalDB.db3"));
+        return db.Table<T>().ToList();
+    }
+
+    /// <summary>Taps the innermost view with a tap recognizer that shows a label with this text.</summary>
+    public Page TapText(string text) => Do(() => Page.Descendants().OfType<View>()
+        .Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && v.Descendants().OfType<Label>().Any(l => l.Text == text)).SendTap());
 }
