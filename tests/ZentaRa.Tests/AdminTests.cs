@@ -29,8 +29,6 @@ public class AdminTests
     static void Company(Device phone, string id, string code, string name, string city, string sampler) =>
         phone.Put("CompanyCollection", id, new { Account_Code = "A" + code, Contact_Code = code, Account_Address = "Via Po 1", Account_City = city, Account_Province = "LO", Contact_Name = name, Sampler_Document = sampler, Status = "Active", Last_Modify = Day });
 
-    /// <summary>The user document as UserForm writes it: User_Document and User_Can_Load hold credential ids.</summary>
-    static void RossiUser(Device phone) => phone.Put("UserCollection", "u-rossi", new { User_Document = "c-rossi", User_Can_Load = "c-rossi", Devices = "" });
 
     static void LoginAdmin(Device phone) => Assert.IsType<AdminPage>(phone.Login("anna.bianchi@example.it", "Gestione2026"));
 
@@ -46,7 +44,6 @@ public class AdminTests
     public void AdminImpersonatesSamplerAndEsciReturnsToAdmin()
     {
         using var phone = new Device();
-        RossiUser(phone);
         LoginAdmin(phone);
         phone.TapText("Impersonificazione");
         var rows = phone.Find<CollectionView>("collectionView").ItemViews;
@@ -268,7 +265,6 @@ public class AdminTests
     public void ErrorIsLoggedInErrorCollectionWithTheUser()
     {
         using var phone = new Device();
-        RossiUser(phone);
         Assert.IsType<MainPage>(phone.Login("mario.rossi@example.it", "Campioni2026"));
         phone.Do(() => new ErrorClass().PublicErrorInDB("errore di prova"));
         var error = Assert.Single(phone.Documents("ErrorCollection"));
@@ -280,7 +276,6 @@ public class AdminTests
     public void ErrorsKeptOfflineAreSentAtNextLogin()
     {
         using var phone = new Device();
-        RossiUser(phone);
         Assert.IsType<ZentaRa.AppPages.Login.LoginPage>(phone.Start());
         StandIn.Offline = true;
         phone.Do(() => new ErrorClass().PublicErrorInDB("errore offline"));

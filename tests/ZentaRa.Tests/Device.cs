@@ -26,8 +26,8 @@ public sealed class Device : IDisposable
         if (!seed) return;
         string today = DateTime.UtcNow.ToString("yyyy-MM-dd") + "T00:00:00Z";
         Put("AppInformation", "versions", new { AndroidMinVersion = 1000, IPhoneMinVersion = 1000, Version = 1100 });
-        Put("UserCollection", "u-rossi", new { User_Document = "u-rossi", User_Can_Load = "u-rossi", Devices = "" });
-        Put("UserCollection", "u-bianchi", new { User_Document = "u-bianchi", User_Can_Load = "", Devices = "" });
+        Put("UserCollection", "u-rossi", new { User_Document = "c-rossi", User_Can_Load = "c-rossi", Devices = "" });
+        Put("UserCollection", "u-bianchi", new { User_Document = "c-bianchi", User_Can_Load = "", Devices = "" });
         Put("CredentialCollection", "c-rossi", new { Code = "R01", User_DocumentId = "u-rossi", Image = "", Account_Type = "sampler", Name = "Mario", Surname = "Rossi", Email = "mario.rossi@example.it", Password = "Campioni2026", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = today });
         Put("CredentialCollection", "c-bianchi", new { Code = "A01", User_DocumentId = "u-bianchi", Image = "", Account_Type = "admin", Name = "Anna", Surname = "Bianchi", Email = "anna.bianchi@example.it", Password = "Gestione2026", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = today });
     }
