@@ -29,7 +29,6 @@ public class AdminTests
     static void Company(Device phone, string id, string code, string name, string city, string sampler) =>
         phone.Put("CompanyCollection", id, new { Account_Code = "A" + code, Contact_Code = code, Account_Address = "Via Po 1", Account_City = city, Account_Province = "LO", Contact_Name = name, Sampler_Document = sampler, Status = "Active", Last_Modify = Day });
 
-
     static void LoginAdmin(Device phone) => Assert.IsType<AdminPage>(phone.Login("anna.bianchi@example.it", "Gestione2026"));
 
     static Page Press(Device phone, string button) => phone.Do(() => phone.Page.FindByName<Button>(button).SendClicked());
