@@ -46,7 +46,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								CropClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.Crop = documentclass.Crop;
 									DBClass.UpdateData(db, loc);
@@ -112,7 +112,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								IbridClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.Ibrid = documentclass.Ibrid;
 									DBClass.UpdateData(db, loc);
@@ -178,7 +178,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								OrganicFertClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.OrganicFert = documentclass.OrganicFert;
 									DBClass.UpdateData(db, loc);
@@ -243,7 +243,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								OrganicFertPeriodClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.Period = documentclass.Period;
 									DBClass.UpdateData(db, loc);
@@ -308,7 +308,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								OrganicFertFrequencyClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.Frequency = documentclass.Frequency;
 									DBClass.UpdateData(db, loc);
@@ -374,7 +374,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								ProductsForageClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.Product = documentclass.Product;
 									loc.ProductCode = documentclass.ProductCode;
@@ -448,7 +448,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								ForageMicrobiologicalAdditiveClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.Additive = documentclass.Additive;
 									DBClass.UpdateData(db, loc);
@@ -514,7 +514,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							if (locallist.Where(x => x.DocumentId == documentclass.DocumentId).Count() > 0)
 							{
 								ForageIbridVarietyClass loc = locallist.Where(x => x.DocumentId == documentclass.DocumentId).First();
-								if (loc.Status == DDclass.Status_Active)
+								if (documentclass.Status == DDclass.Status_Active)
 								{
 									loc.IbridVariety = documentclass.IbridVariety;
 									DBClass.UpdateData(db, loc);
