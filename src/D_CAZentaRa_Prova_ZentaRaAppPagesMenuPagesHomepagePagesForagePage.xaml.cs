@@ -62,7 +62,7 @@ public partial class ForagePage : ContentPage
                 samplers = new string[fgdbc.DistinctBy(c => c.Sampler_Document).Count()];
                 foreach (var item in fgdbc.DistinctBy(c => c.Sampler_Document))
                 {
-                    samplers[ind] = $"{item.Sampler_Code} - {item.Sampler_Name}";
+                    samplers[ind] = string.Join(new DefaultDefinitionClass().Separetor, item.Sampler_Document, item.Sampler_Code, item.Sampler_Name);
                     ind++;
                 }
                 if (samplers.Count() <= 1)

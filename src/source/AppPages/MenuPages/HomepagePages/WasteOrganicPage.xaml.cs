@@ -46,7 +46,7 @@ public partial class WasteOrganicPage : ContentPage
             samplers = new string[wodbc.DistinctBy(c => c.Sampler_Document).Count()];
             foreach (var Wo in wodbc.DistinctBy(c => c.Sampler_Document))
             {
-                samplers[InC] = string.Format("{0} - {1}", Wo.Sampler_Code, Wo.Sampler_Name);
+                samplers[InC] = string.Join(new DefaultDefinitionClass().Separetor, Wo.Sampler_Document, Wo.Sampler_Code, Wo.Sampler_Name);
                 InC++;
             }
 
