@@ -105,14 +105,14 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (soilWRClass.IsInWaitingRoom == false)
                                 {
-                                    dbClass.DeleteData(db, soilWRClass);
+                                    await db.DeleteAsync(soilWRClass);
                                 }
                             }
                             for (int i = 0; i < res; i++)
                             {
                                 NormalSoilWRClass soilForDB = await normailSoilFormPage.GetFormData();
                                 soilForDB.NumberInList = i + 1;
-                                dbClass.InsertData(db, soilForDB);
+                                await db.InsertAsync(soilForDB);
                             }
                             page = new NewSoilListPage(ddClass.Soil);
                             break;
@@ -121,7 +121,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (tACWRClass.IsInWaitingRoom == false)
                                 {
-                                    dbClass.DeleteData(db, tACWRClass);
+                                    await db.DeleteAsync(tACWRClass);
                                 }
                             }
 
@@ -129,7 +129,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 TACWRClass tACForDB = await tacFormPage.GetFormData();
                                 tACForDB.NumberInList = i + 1;
-                                dbClass.InsertData(db, tACForDB);
+                                await db.InsertAsync(tACForDB);
                             }
                             page = new NewSoilListPage(ddClass.TAC);
                             break;
@@ -138,7 +138,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (forageWRClass.IsInWaitingRoom == false)
                                 {
-                                    dbClass.DeleteData(db, forageWRClass);
+                                    await db.DeleteAsync(forageWRClass);
                                 }
                             }
 
@@ -146,7 +146,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 ForageWRClass forageForDB = await monitoringForagePage.GetFormData();
                                 forageForDB.NumberInList = i + 1;
-                                dbClass.InsertData(db, forageForDB);
+                                await db.InsertAsync(forageForDB);
                             }
                             page = new NewForageListPage();
                             break;
@@ -155,7 +155,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (wasteOrganicWRClass.IsInWaitingRoom == false)
                                 {
-                                    dbClass.DeleteData(db, wasteOrganicWRClass);
+                                    await db.DeleteAsync(wasteOrganicWRClass);
                                 }
                             }
 
@@ -163,7 +163,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 WasteOrganicWRClass wasteOrganicForDB = await wasteOrganicPage.GetFormData();
                                 wasteOrganicForDB.NumberInList = i + 1;
-                                dbClass.InsertData(db, wasteOrganicForDB);
+                                await db.InsertAsync(wasteOrganicForDB);
                             }
                             page = new NewWasteOrganicListPage();
                             break;

@@ -118,11 +118,11 @@ public partial class MenuListCompanyPage : ContentPage
 
                                     if (await db.Table<SoilGeneralDBClass>().Where(x => x.DocumentId == soilGeneralDBClass.DocumentId).CountAsync() > 0)
                                     {
-                                        sqliteDBClass.UpdateData(db, soilGeneralDBClass);
+                                        await db.UpdateAsync(soilGeneralDBClass);
                                     }
                                     else
                                     {
-                                        sqliteDBClass.InsertData(db, soilGeneralDBClass);
+                                        await db.InsertAsync(soilGeneralDBClass);
                                     }
                                 }
                             }
@@ -174,11 +174,11 @@ public partial class MenuListCompanyPage : ContentPage
 
                             if (await db.Table<ForageMonitoringClass>().Where(x => x.DocumentId == forageMonitoringClass.DocumentId).CountAsync() > 0)
                             {
-                                sqliteDBClass.UpdateData(db, forageMonitoringClass);
+                                await db.UpdateAsync(forageMonitoringClass);
                             }
                             else
                             {
-                                sqliteDBClass.InsertData(db, forageMonitoringClass);
+                                await db.InsertAsync(forageMonitoringClass);
                             }
                         }
                     }
@@ -228,11 +228,11 @@ public partial class MenuListCompanyPage : ContentPage
 
                             if (await db.Table<WasteOrganicDBClass>().Where(x => x.DocumentId == wasteOrganicDBClass.DocumentId).CountAsync() > 0)
                             {
-                                sqliteDBClass.UpdateData(db, wasteOrganicDBClass);
+                                await db.UpdateAsync(wasteOrganicDBClass);
                             }
                             else
                             {
-                                sqliteDBClass.InsertData(db, wasteOrganicDBClass);
+                                await db.InsertAsync(wasteOrganicDBClass);
                             }
                         }
                     }
