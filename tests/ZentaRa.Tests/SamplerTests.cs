@@ -46,7 +46,7 @@ public class SamplerTests
     static Page Click(Device phone, string name) =>
         phone.Do(() => ((phone.Page as TabbedPage)?.CurrentPage ?? phone.Page).FindByName<Button>(name).SendClicked());
 
-    static int Count(Device phone, string table)
+    static int Drafts(Device phone, string table)
     {
         using var db = new SQLiteConnection(Path.Combine(phone.Root, "data", "InternalDB.db3"));
         return db.ExecuteScalar<int>($"select count(*) from {table} where IsInWaitingRoom = 0");
@@ -100,9 +100,13 @@ public class SamplerTests
         using var phone = Phone();
         Crop(phone, "crop-mais", "Mais", "Active", Recent);
         phone.Put("ForageProductCollection", "p-silo", new { Id = 1, Product = "Silomais", ProductCode = "SM", Status = "Active", LastModify = Recent, Can_Tox = true });
-        phone.Put("CompanyCollection", "az-1", new { Account_Code = "A1", Contact_Code = "K1", Account_Address = "Via Po 1", Account_City = "Cremona", Account_Province = "CR", Contact_Name = "Cascina Verde", Sampler_Document = "c-rossi", Status = "Active", Last_Modify = Recent });
+        Company(phone, "az-1", "K1", "Cascina Verde", "c-rossi");
+        phone.Put("WaitingSoilCollection", "w-1", new { Sampler_Document = "c-rossi", ID_SamplePlusSampler = "W-1c-rossi", Reference = "W-1", Status = "Active", IsInWaitingRoom = true, Samples_Date = Recent, LastModify = Recent });
 
         Assert.IsType<MainPage>(phone.Login(Rossi, RossiPassword));
+        Assert.Equal("W-1", Assert.Single(Rows<ZentaRa.AppPages.ModelClass.SamplesWaitingRoom.NormalSoilWRClass>(phone)).Reference);
+        Assert.Equal("W-1", Assert.Single(Rows<WaitingRoomClass>(phone)).Reference);
+        Assert.NotEqual("", phone.Documents("UserCollection").Single(u => u.GetProperty("User_Document").GetString() == "c-rossi").GetProperty("Devices").GetString());
         Assert.Equal("Mais", Assert.Single(Rows<CropClass>(phone)).Crop);
         Assert.True(Assert.Single(Rows<ProductsForageClass>(phone)).Can_Tox);
         CompanyClass company = Assert.Single(Rows<CompanyClass>(phone));
@@ -241,7 +245,7 @@ public class SamplerTests
             phone.Find<Entry>("txtNSamples").Text = count;
             Assert.IsType(listPage, Click(phone, "btnAway"));
             Assert.Equal(int.Parse(count), List(phone).ItemViews.Count);
-            Assert.Equal(int.Parse(count), Count(phone, table));
+            Assert.Equal(int.Parse(count), Drafts(phone, table));
         }
         Assert.Contains("Conferma | Sono state trovate delle schede non completate. Vuoi continuare il completamento?", StandIn.Shown);
     }
