@@ -80,7 +80,7 @@ public sealed class Device : IDisposable
     public List<T> Rows<T>() where T : new()
     {
         using var db = new SQLite.SQLiteConnection(Path.Combine(Root, "data", "InternalDB.db3"));
-        return db.Table<T>().ToList();
+        return db.GetTableInfo(typeof(T).Name).Count == 0 ? new() : db.Table<T>().ToList();
     }
 
     /// <summary>Taps the innermost view with a tap recognizer that shows a label with this text.</summary>

@@ -14,21 +14,6 @@ public class SamplerTests
     const string Rossi = "mario.rossi@example.it", RossiPassword = "Campioni2026";
     static readonly string Recent = DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-ddT00:00:00Z");
 
-    /// <summary>A phone on the README seed, with Rossi's user document as UserForm writes it: User_Document and
-    /// User_Can_Load hold credential document ids.</summary>
-    static Device Phone()
-    {
-        var phone = new Device();
-        phone.Put("UserCollection", "u-rossi", new { User_Document = "c-rossi", User_Can_Load = "c-rossi", Devices = "" });
-        return phone;
-    }
-
-    static List<T> Rows<T>(Device phone) where T : new()
-    {
-        using var db = new SQLiteConnection(Path.Combine(phone.Root, "data", "InternalDB.db3"));
-        return db.GetTableInfo(typeof(T).Name).Count == 0 ? new() : db.Table<T>().ToList();
-    }
-
     /// <summary>Changes one field of a stored document, as an admin does in the Firestore console.</summary>
     static void Patch(Device phone, string collection, string id, string field, object value)
     {
@@ -69,19 +54,19 @@ public class SamplerTests
     [Fact]
     public void LoggedInSamplerRestartsIntoTheAppUntilFourteenDaysPass()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         phone.Login(Rossi, RossiPassword);
         Assert.IsType<MainPage>(phone.Start());
 
         Preferences.Set("WhenToLoginAgain", DateTime.Today);
         Assert.IsType<LoginPage>(phone.Start());
-        Assert.Empty(Rows<CredentialClass>(phone));
+        Assert.Empty(phone.Rows<CredentialClass>());
     }
 
     [Fact]
     public void OfflineLoginIsRefusedAndOfflineStartGoesOnWithLocalData()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         StandIn.Offline = true;
         Assert.IsType<LoginPage>(phone.Login(Rossi, RossiPassword));
         Assert.Contains("Offline | La Connessione è assente. Riprovare più tardi", StandIn.Shown);
@@ -97,26 +82,26 @@ public class SamplerTests
     [Fact]
     public void LoginLoadsParametersAndCompaniesOntoThePhone()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         Crop(phone, "crop-mais", "Mais", "Active", Recent);
         phone.Put("ForageProductCollection", "p-silo", new { Id = 1, Product = "Silomais", ProductCode = "SM", Status = "Active", LastModify = Recent, Can_Tox = true });
         Company(phone, "az-1", "K1", "Cascina Verde", "c-rossi");
         phone.Put("WaitingSoilCollection", "w-1", new { Sampler_Document = "c-rossi", ID_SamplePlusSampler = "W-1c-rossi", Reference = "W-1", Status = "Active", IsInWaitingRoom = true, Samples_Date = Recent, LastModify = Recent });
 
         Assert.IsType<MainPage>(phone.Login(Rossi, RossiPassword));
-        Assert.Equal("W-1", Assert.Single(Rows<ZentaRa.AppPages.ModelClass.SamplesWaitingRoom.NormalSoilWRClass>(phone)).Reference);
-        Assert.Equal("W-1", Assert.Single(Rows<WaitingRoomClass>(phone)).Reference);
+        Assert.Equal("W-1", Assert.Single(phone.Rows<ZentaRa.AppPages.ModelClass.SamplesWaitingRoom.NormalSoilWRClass>()).Reference);
+        Assert.Equal("W-1", Assert.Single(phone.Rows<WaitingRoomClass>()).Reference);
         Assert.NotEqual("", phone.Documents("UserCollection").Single(u => u.GetProperty("User_Document").GetString() == "c-rossi").GetProperty("Devices").GetString());
-        Assert.Equal("Mais", Assert.Single(Rows<CropClass>(phone)).Crop);
-        Assert.True(Assert.Single(Rows<ProductsForageClass>(phone)).Can_Tox);
-        CompanyClass company = Assert.Single(Rows<CompanyClass>(phone));
+        Assert.Equal("Mais", Assert.Single(phone.Rows<CropClass>()).Crop);
+        Assert.True(Assert.Single(phone.Rows<ProductsForageClass>()).Can_Tox);
+        CompanyClass company = Assert.Single(phone.Rows<CompanyClass>());
         Assert.Equal(("Cascina Verde", "R01"), (company.Contact_Name, company.Sampler_Code));
     }
 
     [Fact]
     public void SyncKeepsActiveParametersAndDropsDeletedOnes()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         Crop(phone, "crop-mais", "Mais", "Active", Recent);
         Crop(phone, "crop-grano", "Grano", "Active", Recent);
         phone.Login(Rossi, RossiPassword);
@@ -126,13 +111,13 @@ public class SamplerTests
         Crop(phone, "crop-orzo", "Orzo", "Active", now);
         Crop(phone, "crop-riso", "Riso", "Delete", now);
         phone.Start();
-        Assert.Equal(new[] { "Mais", "Orzo" }, Rows<CropClass>(phone).Select(c => c.Crop).OrderBy(c => c));
+        Assert.Equal(new[] { "Mais", "Orzo" }, phone.Rows<CropClass>().Select(c => c.Crop).OrderBy(c => c));
     }
 
     [Fact]
     public void AppBelowTheMinimumVersionSendsTheUserToTheStore()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         phone.Put("AppInformation", "versions", new { AndroidMinVersion = 1200, IPhoneMinVersion = 1200, Version = 1200 });
         StandIn.Opened.Clear();
         Assert.IsType<LoadingPage>(phone.Login(Rossi, RossiPassword));
@@ -143,7 +128,7 @@ public class SamplerTests
     [Fact]
     public void ExpiredPasswordIsChangedBeforeTheSamplerGoesOn()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         Patch(phone, "CredentialCollection", "c-rossi", "LastTimePasswordChanged", DateTime.UtcNow.AddMonths(-4).ToString("O"));
         Assert.IsType<ZentaRa.AppPages.MenuPages.AccountPages.ChangePasswordPage>(phone.Login(Rossi, RossiPassword));
         Assert.Contains("Attenzione | E'  necessario cambiare la password prima di continuare.", StandIn.Shown);
@@ -161,22 +146,22 @@ public class SamplerTests
     [Fact]
     public void SamplerLogsOutFromSettings()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         var tabs = (TabbedPage)phone.Login(Rossi, RossiPassword);
         phone.Do(() => tabs.CurrentPage = tabs.Children.OfType<ZentaRa.AppPages.MenuPages.AccountPage>().Single());
         Assert.IsType<ZentaRa.AppPages.MenuPages.AccountPages.SettingsPage>(Tap(phone, "Impostazioni"));
         Assert.IsType<LoginPage>(Click(phone, "btnLogOut"));
-        Assert.False(Assert.Single(Rows<CredentialClass>(phone)).IsLogin);
+        Assert.False(Assert.Single(phone.Rows<CredentialClass>()).IsLogin);
         Assert.IsType<LoginPage>(phone.Start());
     }
 
     [Fact]
     public void AdminLogsOut()
     {
-        using var phone = Phone();
+        using var phone = new Device();
         phone.Login("anna.bianchi@example.it", "Gestione2026");
         Assert.IsType<LoginPage>(Tap(phone, "LOG OUT"));
-        Assert.DoesNotContain(Rows<CredentialClass>(phone), c => c.IsAdminLogin);
+        Assert.DoesNotContain(phone.Rows<CredentialClass>(), c => c.IsAdminLogin);
         Assert.IsType<LoginPage>(phone.Start());
     }
 
@@ -187,7 +172,7 @@ public class SamplerTests
     [InlineData("I MIEI REFLUI", "WasteOrganicCollection")]
     public void HomeTileListsTheCompaniesOfTheSamplersSamples(string tile, string collection)
     {
-        using var phone = Phone();
+        using var phone = new Device();
         Company(phone, "az-1", "K1", "Cascina Verde", "c-rossi");
         Sample(phone, collection, "R-1", "c-rossi");
         phone.Login(Rossi, RossiPassword);
@@ -203,7 +188,7 @@ public class SamplerTests
     [InlineData("I MIEI REFLUI", "WasteOrganicCollection")]
     public void SentSamplesOfACompanyFilterBySamplerAndOpenReadOnly(string tile, string collection)
     {
-        using var phone = Phone();
+        using var phone = new Device();
         phone.Put("CredentialCollection", "c-verdi", new { Code = "V01", User_DocumentId = "u-verdi", Account_Type = "sampler", Name = "Luca", Surname = "Verdi", Email = "luca.verdi@example.it", Password = "Verdi2026", LastTimePasswordChanged = Recent });
         Company(phone, "az-1", "K1", "Cascina Verde", "c-rossi");
         Company(phone, "az-2", "K2", "Cascina Blu", "c-verdi");
@@ -233,7 +218,7 @@ public class SamplerTests
     [InlineData("btnWaste", "WasteOrganicWRClass", typeof(ZentaRa.AppPages.DefaultView.NewSamplesPages.NewWasteOrganicPages.NewWasteOrganicListPage))]
     public void NewSamplesMakeDraftsThatReplaceUnfinishedOnes(string buttons, string table, Type listPage)
     {
-        using var phone = Phone();
+        using var phone = new Device();
         phone.Login(Rossi, RossiPassword);
         StandIn.AlertResponder = (title, message, accept, cancel) => accept != "Completa";
         foreach (string count in new[] { "3", "2" })
