@@ -224,7 +224,7 @@ namespace ZentaRa.AppPages.DefaultClass
         {
             try
             {
-                await db.InsertAsync(mClass);
+                db.InsertAsync(mClass).Wait();
             }
             catch (Exception e)
             {
@@ -237,7 +237,7 @@ namespace ZentaRa.AppPages.DefaultClass
         {
             try
             {
-                await db.UpdateAsync(mClass);
+                db.UpdateAsync(mClass).Wait();
             }
             catch (Exception e)
             {
@@ -250,7 +250,7 @@ namespace ZentaRa.AppPages.DefaultClass
         {
             try
             {
-                await db.DeleteAsync(mClass);
+                db.DeleteAsync(mClass).Wait();
             }
             catch (Exception e)
             {
