@@ -333,12 +333,12 @@ namespace ZentaRa.AppPages.Forms.FormsPages
             var lblDon = CreateRowLabel("DON");
             BindEnabled(lblDon);
             toxGrid.Children.Add(Place(lblDon, 2, 0));
-            ckbDon = CreateSwitch("IfFumo");
+            ckbDon = CreateSwitch("IfDon");
             toxGrid.Children.Add(Place(ckbDon, 2, 1));
 
             //---------------------RIGA 3 CHECKBOX-------------------//
             toxGrid.Children.Add(Place(CreateRowLabel("FUMONISINE"), 3, 0));
-            ckbFumo = CreateSwitch("IfDon");
+            ckbFumo = CreateSwitch("IfFumo");
             toxGrid.Children.Add(Place(ckbFumo, 3, 1));
 
             //---------------------RIGA 4 CHECKBOX-------------------//
