@@ -455,7 +455,7 @@ namespace ZentaRa.AppPages.Forms
 
                         NormalSoilWRClass nswrc = await fsp.GetFormData();
 
-                        developmentClass.SentInWaitingRoom(ddClass.Soil, nswrc, db);
+                        await developmentClass.SentInWaitingRoom(ddClass.Soil, nswrc, db);
 
                         break;
                     case var _ when page is Forms.FormsPages.TACFormPage:
@@ -464,7 +464,7 @@ namespace ZentaRa.AppPages.Forms
 
                         TACWRClass tacrwc = await tfp.GetFormData();
 
-                        developmentClass.SentInWaitingRoom(ddClass.TAC, tacrwc, db);
+                        await developmentClass.SentInWaitingRoom(ddClass.TAC, tacrwc, db);
 
                         break;
                     case var _ when page is MonitoringForagePage:
@@ -473,7 +473,7 @@ namespace ZentaRa.AppPages.Forms
 
                         ForageWRClass forageWRClass = await fmp.GetFormData();
 
-                        developmentClass.SentInWaitingRoom(ddClass.ForageMonitoring, forageWRClass, db);
+                        await developmentClass.SentInWaitingRoom(ddClass.ForageMonitoring, forageWRClass, db);
 
                         break;
                     case var _ when page is WasteOrganicPage:
@@ -482,7 +482,7 @@ namespace ZentaRa.AppPages.Forms
 
                         WasteOrganicWRClass wowrc = await wop.GetFormData();
 
-                        developmentClass.SentInWaitingRoom(ddClass.WasteOrganic, wowrc, db);
+                        await developmentClass.SentInWaitingRoom(ddClass.WasteOrganic, wowrc, db);
 
                         break;
                 }

@@ -438,7 +438,7 @@ namespace ZentaRa.AppPages.DefaultClass
             }
         }
 
-        public async void SentInWaitingRoom(string type, object oClass, SQLiteAsyncConnection db)
+        public async Task SentInWaitingRoom(string type, object oClass, SQLiteAsyncConnection db)
         {
             ConnetionDBClass conn = new ConnetionDBClass();
             try

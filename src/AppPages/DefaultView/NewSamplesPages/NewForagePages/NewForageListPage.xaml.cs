@@ -227,7 +227,7 @@ public partial class NewForageListPage : ContentPage
         MoveInWaitingRoom();
     }
 
-    private void MoveInWaitingRoom()
+    private async void MoveInWaitingRoom()
     {
         try
         {
@@ -241,7 +241,7 @@ public partial class NewForageListPage : ContentPage
             {
                 forage.Samples_Date = System.DateTime.SpecifyKind(forage.Samples_Date, DateTimeKind.Utc);
                 forage.LastModify = System.DateTime.SpecifyKind(forage.LastModify, DateTimeKind.Utc);
-                developmentClass.SentInWaitingRoom(ddClass.ForageMonitoring, forage, db);
+                await developmentClass.SentInWaitingRoom(ddClass.ForageMonitoring, forage, db);
             }
 
             CheckSamples();

@@ -254,7 +254,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
             MoveInWaitingRoom();
         }
 
-        private void MoveInWaitingRoom()
+        private async void MoveInWaitingRoom()
         {
             try
             {
@@ -271,7 +271,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     {
                         item.Samples_Date = DateTime.SpecifyKind(item.Samples_Date, DateTimeKind.Utc);
                         item.LastModify = DateTime.SpecifyKind(item.LastModify, DateTimeKind.Utc);
-                        developmentClass.SentInWaitingRoom(ddClass.Soil, item, db);
+                        await developmentClass.SentInWaitingRoom(ddClass.Soil, item, db);
                     }
                 }
                 else
@@ -280,7 +280,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     {
                         item.Samples_Date = DateTime.SpecifyKind(item.Samples_Date, DateTimeKind.Utc);
                         item.LastModify = DateTime.SpecifyKind(item.LastModify, DateTimeKind.Utc);
-                        developmentClass.SentInWaitingRoom(ddClass.TAC, item, db);
+                        await developmentClass.SentInWaitingRoom(ddClass.TAC, item, db);
                     }
                 }
                 CheckSamples();

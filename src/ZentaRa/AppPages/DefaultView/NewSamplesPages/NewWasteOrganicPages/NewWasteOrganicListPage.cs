@@ -209,7 +209,7 @@ public partial class NewWasteOrganicListPage : ContentPage
             MoveInWaitingRoom();
         }
 
-        private void MoveInWaitingRoom()
+        private async void MoveInWaitingRoom()
         {
             SetEnable(false);
             var ddClass = new DefaultDefinitionClass();
@@ -222,7 +222,7 @@ public partial class NewWasteOrganicListPage : ContentPage
                 {
                     element.Samples_Date = DateTime.SpecifyKind(element.Samples_Date, DateTimeKind.Utc);
                     element.LastModify = DateTime.SpecifyKind(element.LastModify, DateTimeKind.Utc);
-                    developmentClass.SentInWaitingRoom(ddClass.WasteOrganic, element, db);
+                    await developmentClass.SentInWaitingRoom(ddClass.WasteOrganic, element, db);
                 }
             }
             catch (Exception w)
