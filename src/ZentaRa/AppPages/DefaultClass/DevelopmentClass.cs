@@ -82,6 +82,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             if (wrC.Status == defaultDefClass.Status_Delete)
                             {
+                                await dbOp.UpdateParameterInDB(dbDef.WaitingSoilCollection, nswrc.DocumentId, new Dictionary<string, object> { { dbDef.Status, wrC.Status } });
                                 sqliteDBClass.DeleteData(db, wrC);
                                 sqliteDBClass.DeleteData(db, nswrc);
                             }
@@ -152,6 +153,8 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 wrC.LastModify = tacwrc.LastModify;
+                                wrC = converterClass.ConvertIntoWaitingRoom(defaultDefClass.TAC, tacwrc);
+                                wrC.Id = wrc.First().Id;
 
                                 sqliteDBClass.UpdateData(db, wrC);
                                 sqliteDBClass.UpdateData(db, tacwrc);
@@ -161,6 +164,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             if (wrC.Status == defaultDefClass.Status_Delete)
                             {
+                                await dbOp.UpdateParameterInDB(dbDef.WaitingTACCollection, tacwrc.DocumentId, new Dictionary<string, object> { { dbDef.Status, wrC.Status } });
                                 sqliteDBClass.DeleteData(db, wrC);
                                 sqliteDBClass.DeleteData(db, tacwrc);
                             }
@@ -230,6 +234,8 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 wrC.LastModify = foragewrc.LastModify;
+                                wrC = converterClass.ConvertIntoWaitingRoom(defaultDefClass.ForageMonitoring, foragewrc);
+                                wrC.Id = wrc.First().Id;
                                 sqliteDBClass.UpdateData(db, wrC);
                                 sqliteDBClass.UpdateData(db, foragewrc);
                             }
@@ -238,6 +244,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             if (wrC.Status == defaultDefClass.Status_Delete)
                             {
+                                await dbOp.UpdateParameterInDB(dbDef.WaitingForageMonitoringCollection, foragewrc.DocumentId, new Dictionary<string, object> { { dbDef.Status, wrC.Status } });
                                 sqliteDBClass.DeleteData(db, wrC);
                                 sqliteDBClass.DeleteData(db, foragewrc);
                             }
@@ -308,6 +315,8 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 wrC.LastModify = wastewrc.LastModify;
+                                wrC = converterClass.ConvertIntoWaitingRoom(defaultDefClass.WasteOrganic, wastewrc);
+                                wrC.Id = wrc.First().Id;
                                 sqliteDBClass.UpdateData(db, wrC);
                                 sqliteDBClass.UpdateData(db, wastewrc);
                             }
@@ -316,6 +325,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             if (wrC.Status == defaultDefClass.Status_Delete)
                             {
+                                await dbOp.UpdateParameterInDB(dbDef.WaitingWasteOrganicCollection, wastewrc.DocumentId, new Dictionary<string, object> { { dbDef.Status, wrC.Status } });
                                 sqliteDBClass.DeleteData(db, wrC);
                                 sqliteDBClass.DeleteData(db, wastewrc);
                             }
