@@ -142,16 +142,17 @@ public class FormsAndSendingTests
     [Fact]
     public void ForageFormShowsTheProductsAnalysesAndMakesADraft()
     {
-        using var phone = Sampler();
+        using var phone = Sampler(p => p.Put("ForageProductCollection", "mais", new { Product = "MAIS", ProductCode = "MA", Can_Tox = false, Can_Nutri = true, Can_Biogas = true, Status = "Active", LastModify = Today }));
         var form = NewForm(phone, "btnForage", "btnForageMonitoring");
         Company(phone, form);
         Choose(phone, form, "Prodotto", "FIENO");
-        Assert.False(Beside(form, "RESA BIOGAS").IsVisible);
-        Assert.True(Beside(form, "CHIMICO NUTRIZIONALE").IsVisible);
+        Assert.Equal((false, true, true), (Beside(form, "RESA BIOGAS").IsVisible, Beside(form, "CHIMICO NUTRIZIONALE").IsVisible, Beside(form, "DON").IsVisible));
         phone.Do(() => { Field(form, "Codice Campione..").Text = "f-1"; Beside(form, "DON").IsToggled = true; Beside(form, "CHIMICO NUTRIZIONALE").IsToggled = true; });
+        Choose(phone, form, "FIENO", "MAIS");
+        Assert.Equal((true, false), (Beside(form, "RESA BIOGAS").IsVisible, ((View)Beside(form, "DON").Parent.Parent).IsVisible));
         Drafts(phone, 1);
         var draft = Assert.Single(Rows<ForageWRClass>(phone));
-        Assert.Equal(("F-1", "FIENO", "C100", true, false, true, false), (draft.Reference, draft.Product, draft.Contact_Code, draft.IfDon, draft.IfFumo, draft.IfNutri, draft.IfBiogas));
+        Assert.Equal(("F-1", "MAIS", "C100", false, true), (draft.Reference, draft.Product, draft.Contact_Code, draft.IfDon, draft.IfNutri));
         Assert.Empty(phone.Loop.Errors);
     }
 

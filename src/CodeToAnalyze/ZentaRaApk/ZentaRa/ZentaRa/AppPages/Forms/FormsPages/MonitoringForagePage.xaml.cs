@@ -37,10 +37,10 @@ public partial class MonitoringForagePage : ContentView
             ckbDigNDF.IsToggled = ckbDigNDF.IsVisible == true ? ckbDigNDF.IsToggled : false;
 
             frmTox.IsVisible = selected_product.Can_Tox;
-            ckbAfla.IsToggled = ckbAfla.IsVisible == true ? ckbAfla.IsToggled : false;
-            ckbDon.IsToggled = ckbDon.IsVisible == true ? ckbDon.IsToggled : false;
-            ckbFumo.IsToggled = ckbFumo.IsVisible == true ? ckbFumo.IsToggled : false;
-            ckbZeara.IsToggled = ckbZeara.IsVisible == true ? ckbZeara.IsToggled : false;
+            ckbAfla.IsToggled = frmTox.IsVisible == true ? ckbAfla.IsToggled : false;
+            ckbDon.IsToggled = frmTox.IsVisible == true ? ckbDon.IsToggled : false;
+            ckbFumo.IsToggled = frmTox.IsVisible == true ? ckbFumo.IsToggled : false;
+            ckbZeara.IsToggled = frmTox.IsVisible == true ? ckbZeara.IsToggled : false;
         }
         else
         {
