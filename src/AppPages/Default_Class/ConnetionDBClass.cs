@@ -257,7 +257,7 @@ namespace ZentaRa.AppPages.DefaultClass
             SQLiteDBClass sqliteDBClass = new SQLiteDBClass();
             SQLiteAsyncConnection db = sqliteDBClass.QueryConfigWaitingRoom();
 
-            SetLoginToFalse(db, sqliteDBClass);
+            await SetLoginToFalse(db, sqliteDBClass);
             CheckAccountType(credentialClass);
 
             ApplicationCurrentProprietiesClass defaultDefinitionClass = new ApplicationCurrentProprietiesClass();
@@ -290,7 +290,7 @@ namespace ZentaRa.AppPages.DefaultClass
             return true;
         }
 
-        public async void SetLoginToFalse(SQLiteAsyncConnection db, SQLiteDBClass sqliteDBClass)
+        public async Task SetLoginToFalse(SQLiteAsyncConnection db, SQLiteDBClass sqliteDBClass)
         {
             List<CredentialClass> personSQLList = await db.Table<CredentialClass>().ToListAsync();
 
