@@ -18,13 +18,11 @@ public class FormsAndSendingTests
 {
     static readonly string Today = DateTime.UtcNow.ToString("yyyy-MM-dd") + "T00:00:00Z";
 
-    /// <summary>The sampler's company and parameter lists, as an admin adds them (the user's User_Document and
-    /// User_Can_Load hold credential ids, as UserForm writes them); the sampler logs in and lands on MainPage.</summary>
+    /// <summary>The sampler's company and parameter lists, as an admin adds them; the sampler logs in and lands on MainPage.</summary>
     static Device Sampler(Action<Device> seed = null)
     {
         var phone = new Device();
         seed?.Invoke(phone);
-        phone.Put("UserCollection", "u-rossi", new { User_Document = "c-rossi", User_Can_Load = "c-rossi", Devices = "" });
         phone.Put("CompanyCollection", "co-verdi", new { Account_Code = "A100", Contact_Code = "C100", Contact_Name = "AZIENDA VERDI", Account_City = "Lodi", Sampler_Document = "c-rossi", Status = "Active", Last_Modify = Today });
         phone.Put("SoilCropCollection", "mais", new { Crop = "MAIS", Status = "Active", LastModify = Today });
         phone.Put("SoilIbridCollection", "p1", new { Ibrid = "P1517", Status = "Active", LastModify = Today });
