@@ -189,7 +189,7 @@ namespace ZentaRa.AppPages.DefaultClass.User
             {
                 databaseFS = await conn.GetDBConnection();
             }
-            if (string.IsNullOrEmpty(credentialClass.Image))
+            if (!string.IsNullOrEmpty(credentialClass.Image))
             {
                 if (await conn.TestConnection(databaseFS) && !string.IsNullOrEmpty(credentialClass.DocumentId))
                 {
