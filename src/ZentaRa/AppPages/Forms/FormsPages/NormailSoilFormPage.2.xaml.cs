@@ -303,7 +303,7 @@ public partial class NormailSoilFormPage : ContentView
     private void End_Command(object sender, string e)
     {
         frmCompanyName.BackgroundColor = Colors.Transparent;
-        txtCompanyName.Text = e; 
+        txtReference.Text = e; 
         App.Current.MainPage.Navigation.PopModalAsync(true); 
     }
     #region LOCK_UNLOCK
