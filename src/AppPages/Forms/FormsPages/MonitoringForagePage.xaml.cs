@@ -216,6 +216,7 @@ namespace ZentaRa.AppPages.Forms.FormsPages
         }
         private void btnCamera_Clicked(object sender, EventArgs e)
         {
+            OnCaptureBarcodeClicked(sender, e);
         }
         private void btnSearchCompany_Clicked(object sender, EventArgs e)
         {
