@@ -41,7 +41,7 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
             {
                 if (DeviceInfo.Current.Platform == DevicePlatform.Android)
                 {
-                    launcherOpened = await Launcher.Default.TryOpenAsync("https://play.google.com/store/apps/details?id=YOUR_ANDROID_PACKAGE_ID");
+                    launcherOpened = await Launcher.Default.TryOpenAsync("https://play.google.com/store/apps/details?id=com.zentara.app");
                 }
                 else if (DeviceInfo.Current.Platform == DevicePlatform.iOS)
                 {
