@@ -257,7 +257,7 @@ namespace ZentaRa.AppPages.DefaultClass
             SQLiteDBClass sqliteDBClass = new SQLiteDBClass();
             SQLiteAsyncConnection db = sqliteDBClass.QueryConfigWaitingRoom();
 
-            SetLoginToFalse(db, sqliteDBClass);
+            await SetLoginToFalse(db, sqliteDBClass);
             CheckAccountType(credentialClass);
 
             ApplicationCurrentProprietiesClass defaultDefinitionClass = new ApplicationCurrentProprietiesClass();
@@ -281,23 +281,23 @@ namespace ZentaRa.AppPages.DefaultClass
                 CredentialAdapter credentialAdapter = new CredentialAdapter();
                 credentialDB = credentialAdapter.ConvertCredentialInCredential(credentialDB, credentialClass);
 
-                sqliteDBClass.UpdateData(db, credentialDB);
+                await db.UpdateAsync(credentialDB);
             }
             else
             {
-                sqliteDBClass.InsertData(db, credentialClass);
+                await db.InsertAsync(credentialClass);
             }
             return true;
         }
 
-        public async void SetLoginToFalse(SQLiteAsyncConnection db, SQLiteDBClass sqliteDBClass)
+        public async Task SetLoginToFalse(SQLiteAsyncConnection db, SQLiteDBClass sqliteDBClass)
         {
             List<CredentialClass> personSQLList = await db.Table<CredentialClass>().ToListAsync();
 
             foreach (CredentialClass person in personSQLList)
             {
                 person.IsLogin = false;
-                sqliteDBClass.UpdateData(db, person);
+                await db.UpdateAsync(person);
             }
         }
 
