@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Maui.Media.MediaPicker (MAUI Essentials): returns the file StandIn.PickedFile names.
+// Stand-in for Microsoft.Maui.Media.MediaPicker (MAUI Essentials): returns the file StandIn.PickedFile names; opening the camera is recorded in StandIn.Opened.
 using Microsoft.Maui.Storage;
 
 namespace Microsoft.Maui.Media;
@@ -24,6 +24,6 @@ public static class MediaPicker
     {
         public bool IsCaptureSupported => true;
         public Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult(FileResult.Picked());
-        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult(FileResult.Picked());
+        public Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) { StandIn.Open("CAMERA", "capture photo"); return Task.FromResult(FileResult.Picked()); }
     }
 }

@@ -14,7 +14,7 @@ public static partial class StandIn
     /// <summary>The file FilePicker and MediaPicker return (null = the user cancelled).</summary>
     public static string PickedFile;
 
-    /// <summary>Everything Launcher, Share and AppInfo.ShowSettingsUI were asked to open or share.</summary>
+    /// <summary>Everything Launcher, Share, AppInfo.ShowSettingsUI and the MediaPicker camera were asked to open or share.</summary>
     public static List<string> Opened = new();
 
     /// <summary>The assembly of the app registered with UseMauiApp (for AppInfo).</summary>
