@@ -16,6 +16,7 @@ public partial class ReadKMLFile : ContentPage
     public ReadKMLFile(FileResult result)
     {
        InitializeComponent();
+       map.MapType = (Microsoft.Maui.Maps.MapType)Preferences.Get(new AppPages.DefaultClass.ApplicationCurrentProprietiesClass().SettingsMapType, 2);
        ReadData(result);
     }
     
