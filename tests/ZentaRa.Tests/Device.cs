@@ -75,4 +75,13 @@ public sealed class Device : IDisposable
     {
         try { Directory.Delete(Root, true); } catch (IOException) { }
     }
+
+    /// <summary>Taps the row of the visible page that shows <paramref name="text"/>: the nearest view around that label with a tap recognizer.</summary>
+    public Page Tap(string text) => Do(() => Page.Descendants().OfType<Label>().Where(l => l.DisplayedText == text)
+        .Select(l => (Element)l).Select(e => { while (e != null && !(e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())) e = e.Parent; return e as View; })
+        .First(v => v != null).SendTap());
+
+    /// <summary>Moves the test to another phone on the same Firestore store: a fresh data folder (SQLite file, preferences).</summary>
+    public void NewPhone() =>
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Root, "data-" + Guid.NewGuid().ToString("N"))).FullName);
 }
