@@ -24,6 +24,7 @@ public partial class FirstLoadingPage : ContentPage
 
     private async void CheckForInstruction()
     {
+        await Task.Yield();
         ApplicationCurrentProprietiesClass acpc = new();
         int checkValue = 4;
         int val = 0;
