@@ -22,6 +22,7 @@ public sealed class Device : IDisposable
         StandIn.Offline = false;
         StandIn.PickedFile = null;
         StandIn.Shown.Clear();
+        StandIn.Opened.Clear();
         StandIn.AlertResponder = (title, message, accept, cancel) => true;
         if (!seed) return;
         string today = DateTime.UtcNow.ToString("yyyy-MM-dd") + "T00:00:00Z";
@@ -86,4 +87,8 @@ public sealed class Device : IDisposable
     /// <summary>Taps the innermost view with a tap recognizer that shows a label with this text.</summary>
     public Page TapText(string text) => Do(() => Page.Descendants().OfType<View>()
         .Last(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && v.Descendants().OfType<Label>().Any(l => l.Text == text)).SendTap());
+
+    /// <summary>Moves the test to another phone on the same Firestore store: a fresh data folder (SQLite file, preferences).</summary>
+    public void NewPhone() =>
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Root, "data-" + Guid.NewGuid().ToString("N"))).FullName);
 }

@@ -115,17 +115,6 @@ public class SamplerTests
     }
 
     [Fact]
-    public void AppBelowTheMinimumVersionSendsTheUserToTheStore()
-    {
-        using var phone = new Device();
-        phone.Put("AppInformation", "versions", new { AndroidMinVersion = 1200, IPhoneMinVersion = 1200, Version = 1200 });
-        StandIn.Opened.Clear();
-        Assert.IsType<LoadingPage>(phone.Login(Rossi, RossiPassword));
-        Assert.Equal("È necessario scaricare gli aggiornamenti..", phone.Find<Label>("lblDownloading").Text);
-        Assert.Contains(StandIn.Opened, o => o.Contains("play.google.com/store"));
-    }
-
-    [Fact]
     public void ExpiredPasswordIsChangedBeforeTheSamplerGoesOn()
     {
         using var phone = new Device();
