@@ -281,11 +281,11 @@ namespace ZentaRa.AppPages.DefaultClass
                 CredentialAdapter credentialAdapter = new CredentialAdapter();
                 credentialDB = credentialAdapter.ConvertCredentialInCredential(credentialDB, credentialClass);
 
-                await db.UpdateAsync(credentialDB);
+                sqliteDBClass.UpdateData(db, credentialDB);
             }
             else
             {
-                await db.InsertAsync(credentialClass);
+                sqliteDBClass.InsertData(db, credentialClass);
             }
             return true;
         }
@@ -297,7 +297,7 @@ namespace ZentaRa.AppPages.DefaultClass
             foreach (CredentialClass person in personSQLList)
             {
                 person.IsLogin = false;
-                await db.UpdateAsync(person);
+                sqliteDBClass.UpdateData(db, person);
             }
         }
 

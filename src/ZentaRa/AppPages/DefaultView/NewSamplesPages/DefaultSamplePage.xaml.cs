@@ -105,14 +105,14 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (soilWRClass.IsInWaitingRoom == false)
                                 {
-                                    await db.DeleteAsync(soilWRClass);
+                                    dbClass.DeleteData(db, soilWRClass);
                                 }
                             }
                             for (int i = 0; i < res; i++)
                             {
                                 NormalSoilWRClass soilForDB = await normailSoilFormPage.GetFormData();
                                 soilForDB.NumberInList = i + 1;
-                                await db.InsertAsync(soilForDB);
+                                dbClass.InsertData(db, soilForDB);
                             }
                             page = new NewSoilListPage(ddClass.Soil);
                             break;
@@ -121,7 +121,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (tACWRClass.IsInWaitingRoom == false)
                                 {
-                                    await db.DeleteAsync(tACWRClass);
+                                    dbClass.DeleteData(db, tACWRClass);
                                 }
                             }
 
@@ -129,7 +129,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 TACWRClass tACForDB = await tacFormPage.GetFormData();
                                 tACForDB.NumberInList = i + 1;
-                                await db.InsertAsync(tACForDB);
+                                dbClass.InsertData(db, tACForDB);
                             }
                             page = new NewSoilListPage(ddClass.TAC);
                             break;
@@ -138,7 +138,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (forageWRClass.IsInWaitingRoom == false)
                                 {
-                                    await db.DeleteAsync(forageWRClass);
+                                    dbClass.DeleteData(db, forageWRClass);
                                 }
                             }
 
@@ -146,7 +146,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 ForageWRClass forageForDB = await monitoringForagePage.GetFormData();
                                 forageForDB.NumberInList = i + 1;
-                                await db.InsertAsync(forageForDB);
+                                dbClass.InsertData(db, forageForDB);
                             }
                             page = new NewForageListPage();
                             break;
@@ -155,7 +155,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 if (wasteOrganicWRClass.IsInWaitingRoom == false)
                                 {
-                                    await db.DeleteAsync(wasteOrganicWRClass);
+                                    dbClass.DeleteData(db, wasteOrganicWRClass);
                                 }
                             }
 
@@ -163,7 +163,7 @@ public partial class DefaultSamplePage : ContentPage
                             {
                                 WasteOrganicWRClass wasteOrganicForDB = await wasteOrganicPage.GetFormData();
                                 wasteOrganicForDB.NumberInList = i + 1;
-                                await db.InsertAsync(wasteOrganicForDB);
+                                dbClass.InsertData(db, wasteOrganicForDB);
                             }
                             page = new NewWasteOrganicListPage();
                             break;

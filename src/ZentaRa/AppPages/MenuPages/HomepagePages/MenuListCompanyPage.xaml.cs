@@ -118,11 +118,11 @@ public partial class MenuListCompanyPage : ContentPage
 
                                     if (await db.Table<SoilGeneralDBClass>().Where(x => x.DocumentId == soilGeneralDBClass.DocumentId).CountAsync() > 0)
                                     {
-                                        await db.UpdateAsync(soilGeneralDBClass);
+                                        sqliteDBClass.UpdateData(db, soilGeneralDBClass);
                                     }
                                     else
                                     {
-                                        await db.InsertAsync(soilGeneralDBClass);
+                                        sqliteDBClass.InsertData(db, soilGeneralDBClass);
                                     }
                                 }
                             }
@@ -174,11 +174,11 @@ public partial class MenuListCompanyPage : ContentPage
 
                             if (await db.Table<ForageMonitoringClass>().Where(x => x.DocumentId == forageMonitoringClass.DocumentId).CountAsync() > 0)
                             {
-                                await db.UpdateAsync(forageMonitoringClass);
+                                sqliteDBClass.UpdateData(db, forageMonitoringClass);
                             }
                             else
                             {
-                                await db.InsertAsync(forageMonitoringClass);
+                                sqliteDBClass.InsertData(db, forageMonitoringClass);
                             }
                         }
                     }
@@ -228,11 +228,11 @@ public partial class MenuListCompanyPage : ContentPage
 
                             if (await db.Table<WasteOrganicDBClass>().Where(x => x.DocumentId == wasteOrganicDBClass.DocumentId).CountAsync() > 0)
                             {
-                                await db.UpdateAsync(wasteOrganicDBClass);
+                                sqliteDBClass.UpdateData(db, wasteOrganicDBClass);
                             }
                             else
                             {
-                                await db.InsertAsync(wasteOrganicDBClass);
+                                sqliteDBClass.InsertData(db, wasteOrganicDBClass);
                             }
                         }
                     }
