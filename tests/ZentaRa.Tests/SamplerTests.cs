@@ -55,12 +55,16 @@ public class SamplerTests
     public void LoggedInSamplerRestartsIntoTheAppUntilFourteenDaysPass()
     {
         using var phone = new Device();
+        Company(phone, "az-1", "C1", "AZIENDA UNO", "c-rossi");
         phone.Login(Rossi, RossiPassword);
         Assert.IsType<MainPage>(phone.Start());
+        Assert.Single(phone.Rows<CompanyClass>());
 
         Preferences.Set("WhenToLoginAgain", DateTime.Today);
         Assert.IsType<LoginPage>(phone.Start());
         Assert.Empty(phone.Rows<CredentialClass>());
+        Assert.Empty(phone.Rows<CompanyClass>());
+        Assert.Empty(phone.Documents("ErrorCollection"));
     }
 
     [Fact]

@@ -203,7 +203,7 @@ namespace ZentaRa.AppPages.DefaultClass
             {
                 var db = QueryConfigWaitingRoom();
 
-                var tables = await db.QueryAsync<TableInfo>("SELECT name FROM sqlite_master WHERE type='table'");
+                var tables = await db.QueryAsync<TableInfo>("SELECT name FROM sqlite_master WHERE type='table' AND name NOT LIKE 'sqlite_%'");
                 foreach (var table in tables)
                 {
                     System.Console.WriteLine("table.Name: " + table.Name);
