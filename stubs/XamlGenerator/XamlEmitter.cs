@@ -373,7 +373,12 @@ namespace Maui.XamlGenerator
                 return;
             }
             foreach (var child in pe.Elements())
-                ApplyValue(expr, type, prop, child, scope);
+                if (child.Name == XName.Get("MultiBinding", MauiNs)) // <Label.Text><MultiBinding StringFormat><Binding Path/>…
+                    Line(expr + ".SetBinding(" + FindBindableField(type, propName) + ", new global::Microsoft.Maui.Controls.MultiBinding { StringFormat = " +
+                         Str(child.Attribute("StringFormat")?.Value ?? "{0}") + ", Bindings = { " + string.Join(", ", child.Elements().Select(b =>
+                         "new global::Microsoft.Maui.Controls.Binding(" + Str(b.Attribute("Path")?.Value ?? ".") + ")")) + " } });");
+                else
+                    ApplyValue(expr, type, prop, child, scope);
         }
 
         /// <summary>Puts one child element into a property: assigns it when it converts to the property type,

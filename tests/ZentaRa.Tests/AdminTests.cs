@@ -46,7 +46,7 @@ public class AdminTests
         LoginAdmin(phone);
         phone.TapText("Impersonificazione");
         var rows = phone.Find<CollectionView>("collectionView").ItemViews;
-        Assert.Equal("R01", Assert.Single(rows).Descendants().OfType<Label>().Last().Text);
+        Assert.Equal(["Rossi Mario", "R01"], Assert.Single(rows).Descendants().OfType<Label>().Select(l => l.Text));
         phone.Do(() => rows[0].Descendants().OfType<Grid>().First().SendTap());
         Assert.Equal("Mario, Rossi", phone.Find<Label>("lblName").Text);
         var tabs = Assert.IsType<MainPage>(Press(phone, "btnLogin"));
