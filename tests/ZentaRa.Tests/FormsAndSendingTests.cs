@@ -176,15 +176,18 @@ public class FormsAndSendingTests
         Company(phone, form);
         Choose(phone, form, "Prodotto", "Pollina");
         Drafts(phone, 3);
-        TapRow(phone, 2);
-        Click(phone, phone.Page, "btnDelete");
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < 3; i++)
         {
             TapRow(phone, i);
             var page = Assert.IsType<GlobalFormPage>(phone.Page);
             phone.Do(() => Field(In<WasteOrganicPage>(phone), "txtReference").Text = "w-" + (i + 1));
             Click(phone, page, "btnSave");
         }
+        TapRow(phone, 2);
+        Click(phone, phone.Page, "btnDelete");
+        var rows = phone.Page.Descendants().OfType<CollectionView>().First().ItemViews;
+        Assert.Equal(["W-1", "W-2"], rows.Select(r => r.Descendants().OfType<Label>().ElementAt(3).Text));
+        Assert.Equal("C100-AZIENDA VERDI", rows[0].Descendants().OfType<Label>().Last().Text);
         Click(phone, phone.Page, "btnSent");
         Assert.Equal(["W-1", "W-2"], phone.Documents("WasteOrganicCollection").Select(d => Text(d, "Reference")).Order());
         Assert.All(phone.Documents("WasteOrganicCollection"), d => Assert.Equal("Pollina", Text(d, "Product_Name")));

@@ -151,7 +151,7 @@ public partial class DevelopmentClass
                         }
                     }
                     
-                    DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
+                    await DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
                 }
                 else if (type == dd.TAC)
                 {
@@ -175,7 +175,7 @@ public partial class DevelopmentClass
                         }
                     }
                     
-                    DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
+                    await DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
                 }
                 else if (type == dd.ForageMonitoring)
                 {
@@ -199,7 +199,7 @@ public partial class DevelopmentClass
                         }
                     }
                     
-                    DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
+                    await DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
                 }
                 else if (type == dd.WasteOrganic)
                 {
@@ -224,7 +224,7 @@ public partial class DevelopmentClass
                         }
                     }
                     
-                    DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
+                    await DeleteData(s, s.ID_SamplePlusSampler, ifUpdate, db, sqliteDBClass);
                 }
                 return true;
             }
@@ -237,7 +237,7 @@ public partial class DevelopmentClass
         }
         
 
-        private async void DeleteData(object oClass, string ID_SamplePlusSampler, bool ifDeleteInDB, SQLiteAsyncConnection db, SQLiteDBClass sqliteDBClass)
+        private async Task DeleteData(object oClass, string ID_SamplePlusSampler, bool ifDeleteInDB, SQLiteAsyncConnection db, SQLiteDBClass sqliteDBClass)
         {
             try
             {
