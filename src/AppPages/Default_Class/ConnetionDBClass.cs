@@ -494,7 +494,7 @@ namespace ZentaRa.AppPages.DefaultClass
         #endregion
 
         #region WaitingRoom
-        public async void SetAllWaitingSamples()
+        public async Task SetAllWaitingSamples()
         {
             DevelopmentClass developmentClass = new DevelopmentClass();
             developmentClass.SetLoadingValue(0);
@@ -519,7 +519,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             item.Samples_Date = DateTime.SpecifyKind(item.Samples_Date, DateTimeKind.Utc);
                             item.LastModify = DateTime.SpecifyKind(item.LastModify, DateTimeKind.Utc);
-                            SetAllWaitingSamplesInDB(item, dBDefinition.WaitingSoilCollection, item.ID_SamplePlusSampler, databaseFS);
+                            await SetAllWaitingSamplesInDB(item, dBDefinition.WaitingSoilCollection, item.ID_SamplePlusSampler, databaseFS);
 
                         }
                         else
@@ -536,7 +536,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             item.Samples_Date = DateTime.SpecifyKind(item.Samples_Date, DateTimeKind.Utc);
                             item.LastModify = DateTime.SpecifyKind(item.LastModify, DateTimeKind.Utc);
-                            SetAllWaitingSamplesInDB(item, dBDefinition.WaitingTACCollection, item.ID_SamplePlusSampler, databaseFS);
+                            await SetAllWaitingSamplesInDB(item, dBDefinition.WaitingTACCollection, item.ID_SamplePlusSampler, databaseFS);
                         }
                         else
                         {
@@ -552,7 +552,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             item.Samples_Date = DateTime.SpecifyKind(item.Samples_Date, DateTimeKind.Utc);
                             item.LastModify = DateTime.SpecifyKind(item.LastModify, DateTimeKind.Utc);
-                            SetAllWaitingSamplesInDB(item, dBDefinition.WaitingForageMonitoringCollection, item.ID_SamplePlusSampler, databaseFS);
+                            await SetAllWaitingSamplesInDB(item, dBDefinition.WaitingForageMonitoringCollection, item.ID_SamplePlusSampler, databaseFS);
                         }
                         else
                         {
@@ -568,7 +568,7 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             item.Samples_Date = DateTime.SpecifyKind(item.Samples_Date, DateTimeKind.Utc);
                             item.LastModify = DateTime.SpecifyKind(item.LastModify, DateTimeKind.Utc);
-                            SetAllWaitingSamplesInDB(item, dBDefinition.WaitingWasteOrganicCollection, item.ID_SamplePlusSampler, databaseFS);
+                            await SetAllWaitingSamplesInDB(item, dBDefinition.WaitingWasteOrganicCollection, item.ID_SamplePlusSampler, databaseFS);
                         }
                         else
                         {
@@ -588,7 +588,7 @@ namespace ZentaRa.AppPages.DefaultClass
             developmentClass.SetLoadingValue(100);
         }
 
-        public async void SetAllWaitingSamplesInDB(object item, string collectionName, string id_SamplePlusSampler, FirestoreDb databaseFS = null)
+        public async Task SetAllWaitingSamplesInDB(object item, string collectionName, string id_SamplePlusSampler, FirestoreDb databaseFS = null)
         {
             if (databaseFS == null)
             {

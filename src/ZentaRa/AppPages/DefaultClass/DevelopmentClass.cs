@@ -482,7 +482,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     if (connection)
                     {
                         nSoilWRClass.PublishedInDB = true;
-                        conn.SetAllWaitingSamplesInDB(nSoilWRClass,
+                        await conn.SetAllWaitingSamplesInDB(nSoilWRClass,
                         dbDef.WaitingSoilCollection, nSoilWRClass.ID_SamplePlusSampler);
                     }
                 }
@@ -503,7 +503,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     if (connection)
                     {
                         tacWRClass.PublishedInDB = true;
-                        conn.SetAllWaitingSamplesInDB(tacWRClass,
+                        await conn.SetAllWaitingSamplesInDB(tacWRClass,
                         dbDef.WaitingTACCollection, tacWRClass.ID_SamplePlusSampler);
                     }
                 }
@@ -525,7 +525,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     if (connection)
                     {
                         forageWRClass.PublishedInDB = true;
-                        conn.SetAllWaitingSamplesInDB(forageWRClass,
+                        await conn.SetAllWaitingSamplesInDB(forageWRClass,
                             dbDef.WaitingForageMonitoringCollection,
                             forageWRClass.ID_SamplePlusSampler);
                     }
@@ -549,7 +549,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     if (connection)
                     {
                         wasteOrganicWRc.PublishedInDB = true;
-                        conn.SetAllWaitingSamplesInDB(wasteOrganicWRc,
+                        await conn.SetAllWaitingSamplesInDB(wasteOrganicWRc,
                             dbDef.WaitingWasteOrganicCollection,
                             wasteOrganicWRc.ID_SamplePlusSampler);
                     }
