@@ -30,7 +30,7 @@ public class Query
     public Query WhereEqualTo(string fieldPath, object value) => Where(fieldPath, Op.Eq, value);
     public Query WhereGreaterThan(string fieldPath, object value) => Where(fieldPath, Op.Gt, value);
     public Query WhereGreaterThanOrEqualTo(string fieldPath, object value) => Where(fieldPath, Op.Ge, value);
-    public Query WhereLessThanOrEqualTo(string fieldPath, object value) => Where(fieldPath, Op.Le, value);
+    public Query WhereLessThan(string fieldPath, object value) => Where(fieldPath, Op.Lt, value);
     public Query WhereArrayContains(string fieldPath, object value) => Where(fieldPath, Op.ArrayContains, value);
     public Query WhereIn(string fieldPath, IEnumerable values)
     {

@@ -128,9 +128,11 @@ public class AccountAndDeviceTests
         Assert.Contains("Cascina Nuova", row.Descendants().OfType<Label>().Select(l => l.DisplayedText));
     }
 
-    // Job 18, edit branch: renaming keeps the same document; unticking a sampler removes the share.
-    [Fact]
-    public void AdminEditsCompanyAndRemovesShare()
+    // Job 18, edit branch: renaming keeps the same document, also one removed from the console meanwhile; unticking a sampler removes the share.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AdminEditsCompanyAndRemovesShare(bool removedMeanwhile)
     {
         using var phone = new Device();
         PutVerdi(phone);
@@ -145,9 +147,11 @@ public class AccountAndDeviceTests
         var share = phone.Page.Descendants().OfType<CheckBox>().Single(c => c.ClassId == "c-verdi");
         Assert.True(share.IsChecked);
         phone.Do(() => { phone.Find<Entry>("txtContactName").Text = "Cascina Bellissima"; share.IsChecked = false; });
+        if (removedMeanwhile) File.Delete(Path.Combine(phone.Store("CompanyCollection"), "co-1.json"));
         phone.Do(() => phone.Find<ImageButton>("imgSave").SendClicked());
 
         Assert.Equal("Cascina Bellissima", Assert.Single(phone.Documents("CompanyCollection")).GetProperty("Contact_Name").GetString());
+        Assert.True(File.Exists(Path.Combine(phone.Store("CompanyCollection"), "co-1.json")));
         Assert.Empty(phone.Documents("CompanyShareCollection"));
     }
 

@@ -294,7 +294,7 @@ public class FormsAndSendingTests
         Assert.Empty(phone.Loop.Errors);
     }
 
-    static object WaitingWaste(string reference, DateTime lastModify, string status) => new { Id = 1, Sampler_Code = "R01", Sampler_Document = "c-rossi", Contact_Document = "co-verdi", Contact_Code = "C100", Contact_Name = "AZIENDA VERDI", Reference = reference, Product_Name = "Letame", Samples_Date = lastModify.Date, IsInWaitingRoom = true, ID_SamplePlusSampler = "1_c-rossi_abcdefgh", LastModify = lastModify, Status = status };
+    static object WaitingWaste(string reference, DateTime lastModify, string status, string id = "1_c-rossi_abcdefgh") => new { Id = 1, Sampler_Code = "R01", Sampler_Document = "c-rossi", Contact_Document = "co-verdi", Contact_Code = "C100", Contact_Name = "AZIENDA VERDI", Reference = reference, Product_Name = "Letame", Samples_Date = lastModify.Date, IsInWaitingRoom = true, ID_SamplePlusSampler = id, LastModify = lastModify, Status = status };
 
     static string Listed(Device phone) => string.Join(",", Rows<WaitingRoomClass>(phone).Select(r => r.Reference + " " + r.Status));
 
@@ -314,6 +314,31 @@ public class FormsAndSendingTests
         Assert.Equal(onPhone.Split(' ')[0], Rows<WasteOrganicWRClass>(phone).SingleOrDefault()?.Reference ?? "");
         Assert.Equal(inCloud, Text(Assert.Single(phone.Documents("WaitingWasteOrganicCollection")), "Reference"));
         Assert.Empty(phone.Loop.Errors);
+    }
+
+    /// <summary>Two samples whose ids contain one another are two samples, not a duplicate to delete.</summary>
+    [Fact]
+    public void WaitingRoomSyncKeepsSamplesWhoseIdsContainOneAnother()
+    {
+        var t0 = DateTime.UtcNow.AddDays(-1);
+        using var phone = Sampler(p => { p.Put("WaitingWasteOrganicCollection", "ww-1", WaitingWaste("W-11", t0, "Active", "11_c-rossi_abcdefgh")); p.Put("WaitingWasteOrganicCollection", "ww-2", WaitingWaste("W-1", t0, "Active")); });
+        Assert.Equal(["W-1", "W-11"], Rows<WasteOrganicWRClass>(phone).Select(r => r.Reference).Order());
+        Assert.Equal(2, phone.Documents("WaitingWasteOrganicCollection").Count);
+    }
+
+    /// <summary>A stale duplicate of a waiting-room row is dropped at the next start; the sample stays and the newest row takes the newer cloud copy.</summary>
+    [Fact]
+    public void WaitingRoomSyncDropsAStaleDuplicateRowAndKeepsTheSample()
+    {
+        var t0 = DateTime.UtcNow.AddDays(-1);
+        using var phone = Sampler(p => p.Put("WaitingWasteOrganicCollection", "ww-1", WaitingWaste("W-5", t0, "Active")));
+        var row = Assert.Single(Rows<WaitingRoomClass>(phone));
+        row.LastModify = t0.AddMinutes(1);
+        using (var db = new SQLiteConnection(Path.Combine(phone.Root, "data", "InternalDB.db3"))) db.Insert(row);
+        phone.Put("WaitingWasteOrganicCollection", "ww-1", WaitingWaste("W-NEW", t0.AddMinutes(60), "Active"));
+        Assert.IsType<MainPage>(phone.Start());
+        Assert.Equal("W-NEW Active", Listed(phone));
+        Assert.Equal("W-NEW", Assert.Single(Rows<WasteOrganicWRClass>(phone)).Reference);
     }
 
     [Fact]

@@ -90,6 +90,8 @@ public class SamplerTests
         Crop(phone, "crop-mais", "Mais", "Active", Recent);
         phone.Put("ForageProductCollection", "p-silo", new { Id = 1, Product = "Silomais", ProductCode = "SM", Status = "Active", LastModify = Recent, Can_Tox = true });
         Company(phone, "az-1", "K1", "Cascina Verde", "c-rossi");
+        Company(phone, "az-2", "K2", "Cascina Blu", "c-gone");
+        phone.Put("CompanyShareCollection", "sh-1", new { Id = 1, Sampler_Document = "c-gone", DocumentId_Share = "az-2", Sampler_Document_Share = "c-rossi", Date_Share = Recent });
         phone.Put("WaitingSoilCollection", "w-1", new { Sampler_Document = "c-rossi", ID_SamplePlusSampler = "W-1c-rossi", Reference = "W-1", Status = "Active", IsInWaitingRoom = true, Samples_Date = Recent, LastModify = Recent });
 
         Assert.IsType<MainPage>(phone.Login(Rossi, RossiPassword));
@@ -98,8 +100,8 @@ public class SamplerTests
         Assert.NotEqual("", phone.Documents("UserCollection").Single(u => u.GetProperty("User_Document").GetString() == "c-rossi").GetProperty("Devices").GetString());
         Assert.Equal("Mais", Assert.Single(phone.Rows<CropClass>()).Crop);
         Assert.True(Assert.Single(phone.Rows<ProductsForageClass>()).Can_Tox);
-        CompanyClass company = Assert.Single(phone.Rows<CompanyClass>());
-        Assert.Equal(("Cascina Verde", "R01"), (company.Contact_Name, company.Sampler_Code));
+        // A company shared by a sampler whose account no longer exists still arrives, its sampler unknown.
+        Assert.Equal(["Cascina Blu Non riconosciuto", "Cascina Verde R01"], phone.Rows<CompanyClass>().Select(c => c.Contact_Name + " " + c.Sampler_Code).Order());
     }
 
     [Fact]

@@ -60,7 +60,7 @@ namespace ZentaRa.AppPages.DefaultClass
                 try
                 {
                     m_Snapshot = await databaseFS.Collection(collectionName)
-                        .WhereGreaterThanOrEqualTo(dBDefinition.Sent_Date, startDate).WhereLessThanOrEqualTo(dBDefinition.Sent_Date, endDate)
+                        .WhereGreaterThanOrEqualTo(dBDefinition.Sent_Date, startDate).WhereLessThan(dBDefinition.Sent_Date, endDate)
                         .GetSnapshotAsync();
                 }
                 catch (Exception e)
@@ -699,7 +699,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     QuerySnapshot m_Snapshot = await dBOperation.GetCollection(dBDefinition.WaitingSoilCollection, databaseFS, null);
                     if (m_Snapshot != null && m_Snapshot.Count > 0)
                     {
-                        string idsamples = string.Empty;
+                        List<string> idsamples = new List<string>();
                         List<DocumentSnapshot> documents = m_Snapshot.Documents.ToList();
                         foreach (DocumentSnapshot document in documents)
                         {
@@ -710,7 +710,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             }
                             else
                             {
-                                idsamples += normalSoilWRClass.ID_SamplePlusSampler;
+                                idsamples.Add(normalSoilWRClass.ID_SamplePlusSampler);
                                 developmentClass.InizializeWaitingRoom(ddClass.Soil, normalSoilWRClass.ID_SamplePlusSampler, normalSoilWRClass, db);
                             }
                         }
@@ -720,7 +720,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     m_Snapshot = await dBOperation.GetCollection(dBDefinition.WaitingTACCollection, databaseFS, null);
                     if (m_Snapshot != null && m_Snapshot.Count > 0)
                     {
-                        string idsamples = string.Empty;
+                        List<string> idsamples = new List<string>();
                         List<DocumentSnapshot> documents = m_Snapshot.Documents.ToList();
                         foreach (DocumentSnapshot document in documents)
                         {
@@ -732,7 +732,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             }
                             else
                             {
-                                idsamples += tacWRClass.ID_SamplePlusSampler;
+                                idsamples.Add(tacWRClass.ID_SamplePlusSampler);
                                 developmentClass.InizializeWaitingRoom(ddClass.TAC, tacWRClass.ID_SamplePlusSampler, tacWRClass, db);
                             }
                         }
@@ -742,7 +742,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     m_Snapshot = await dBOperation.GetCollection(dBDefinition.WaitingForageMonitoringCollection, databaseFS, null);
                     if (m_Snapshot != null && m_Snapshot.Count > 0)
                     {
-                        string idsamples = string.Empty;
+                        List<string> idsamples = new List<string>();
                         List<DocumentSnapshot> documents = m_Snapshot.Documents.ToList();
                         foreach (DocumentSnapshot document in documents)
                         {
@@ -753,7 +753,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             }
                             else
                             {
-                                idsamples += forageMonitoringWRClass.ID_SamplePlusSampler;
+                                idsamples.Add(forageMonitoringWRClass.ID_SamplePlusSampler);
                                 developmentClass.InizializeWaitingRoom(ddClass.ForageMonitoring, forageMonitoringWRClass.ID_SamplePlusSampler, forageMonitoringWRClass, db);
                             }
                         }
@@ -763,7 +763,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     m_Snapshot = await dBOperation.GetCollection(dBDefinition.WaitingWasteOrganicCollection, databaseFS, null);
                     if (m_Snapshot != null && m_Snapshot.Count > 0)
                     {
-                        string idsamples = string.Empty;
+                        List<string> idsamples = new List<string>();
                         List<DocumentSnapshot> documents = m_Snapshot.Documents.ToList();
                         foreach (DocumentSnapshot document in documents)
                         {
@@ -774,7 +774,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             }
                             else
                             {
-                                idsamples += wasteOrganicWRClass.ID_SamplePlusSampler;
+                                idsamples.Add(wasteOrganicWRClass.ID_SamplePlusSampler);
                                 developmentClass.InizializeWaitingRoom(ddClass.WasteOrganic, wasteOrganicWRClass.ID_SamplePlusSampler, wasteOrganicWRClass, db);
                             }
                         }

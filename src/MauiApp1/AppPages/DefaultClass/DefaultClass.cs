@@ -17,7 +17,7 @@ namespace ZentaRa.AppPages.DefaultClass
 {
     public partial class DevelopmentClass
     { 
-        public async void RegTask(int delay = 200)
+        public async Task RegTask(int delay = 200)
         {
             await Task.Delay(delay);
         }

@@ -39,7 +39,7 @@ namespace ZentaRa.AppPages.DefaultClass
                     await collection.AddAsync(new
                     {
                         Error = error,
-                        Date = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Utc),
+                        Date = DateTime.UtcNow,
                         User = nameUser,
                         Device = $"{DeviceInfo.Model}; {DeviceInfo.VersionString}",
                         AppVersion = updateCheck.VersionNumber.ToString(),
@@ -63,7 +63,7 @@ namespace ZentaRa.AppPages.DefaultClass
             var e_r = new ErrorModelClass()
             {
                 Error = error,
-                Date = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Utc)
+                Date = DateTime.UtcNow
             };
             var sqliteDBClass = new SQLiteDBClass();
             var db = sqliteDBClass.QueryConfigWaitingRoom();

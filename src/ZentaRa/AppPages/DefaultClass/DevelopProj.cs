@@ -41,7 +41,7 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
 
                     var dbDefinition = new DBDefinition();
                     var snapshot = await dbOperation.GetDocument(dbDefinition.CompanyCollection, documentID);
-                    if (snapshot != null)
+                    if (snapshot != null && snapshot.Exists)
                     {
 
                         var query = snapshot.ConvertTo<CompanyModel>();
@@ -92,7 +92,7 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
 
                     var dbDefinition = new DBDefinition();
                     var snapshot = await dbOperation.GetDocument(dbDefinition.CredentialCollection, documentID);
-                    if (snapshot != null)
+                    if (snapshot != null && snapshot.Exists)
                     {
 
                         var query = snapshot.ConvertTo<ModelClass.CredentialClass>();

@@ -22,7 +22,7 @@ namespace ZentaRa.AppPages.DefaultClass
                 SQLiteDBClass sqliteDBClass = new SQLiteDBClass();
                 DevelopmentClass devClass = new DevelopmentClass();
 
-                List<WaitingRoomClass> wrc = await db.Table<WaitingRoomClass>().Where(c => c.Id_Sample == IDSPS).ToListAsync();
+                List<WaitingRoomClass> wrc = await db.Table<WaitingRoomClass>().Where(c => c.Id_Sample == IDSPS).OrderByDescending(c => c.LastModify).ToListAsync();
 
                 if (type == defaultDefClass.Soil)
                 {
@@ -39,7 +39,6 @@ namespace ZentaRa.AppPages.DefaultClass
                                 if (i > 0)
                                 {
                                     sqliteDBClass.DeleteData(db, w);
-                                    sqliteDBClass.DeleteData(db, nswrc);
                                 }
                                 i++;
                             }
@@ -132,7 +131,6 @@ namespace ZentaRa.AppPages.DefaultClass
                                 if (i > 0)
                                 {
                                     sqliteDBClass.DeleteData(db, w);
-                                    sqliteDBClass.DeleteData(db, tacwrc);
                                 }
                                 i++;
                             }
@@ -214,7 +212,6 @@ namespace ZentaRa.AppPages.DefaultClass
                                 if (i > 0)
                                 {
                                     sqliteDBClass.DeleteData(db, w);
-                                    sqliteDBClass.DeleteData(db, foragewrc);
                                 }
                                 i++;
                             }
@@ -295,7 +292,6 @@ namespace ZentaRa.AppPages.DefaultClass
                                 if (i > 0)
                                 {
                                     sqliteDBClass.DeleteData(db, w);
-                                    sqliteDBClass.DeleteData(db, wastewrc);
                                 }
                                 i++;
                             }

@@ -13,7 +13,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                 // Is better copy the file for security reason
                 if (!File.Exists(Path.Combine(FileSystem.AppDataDirectory, fileName)))
                 {
-                    Stream inputStream = await FileSystem.Current.OpenAppPackageFileAsync(fileName);
+                    using Stream inputStream = await FileSystem.Current.OpenAppPackageFileAsync(fileName);
                     using (var memoryStream = new MemoryStream())
                     {
                         inputStream.CopyTo(memoryStream);
@@ -55,7 +55,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                     Query citiesQuery = databaseFS.Collection(fbcdn.UserCollection);
                     QuerySnapshot citiesQuerySnapshot = await citiesQuery.GetSnapshotAsync();
 
-                    if (citiesQuerySnapshot != null && citiesQuerySnapshot.Count > 0)
+                    if (citiesQuerySnapshot != null)
                     {
                         Preferences.Set(acpc.CheckConnection, true);
                         return true;

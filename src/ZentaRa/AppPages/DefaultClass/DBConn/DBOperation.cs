@@ -259,7 +259,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                     }
                     else
                     {
-                        await SetDataToDB(mClass, collectionName, databaseFS);
+                        await docref.SetAsync(mClass);
                     }
                     return true;
                 }

@@ -773,6 +773,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							DBClass.InsertData(db, companyModel);
 						}
+						return true;
 					}
 					catch (Exception err)
 					{
