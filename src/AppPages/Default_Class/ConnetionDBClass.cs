@@ -711,7 +711,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 idsamples.Add(normalSoilWRClass.ID_SamplePlusSampler);
-                                developmentClass.InizializeWaitingRoom(ddClass.Soil, normalSoilWRClass.ID_SamplePlusSampler, normalSoilWRClass, db);
+                                await developmentClass.InizializeWaitingRoom(ddClass.Soil, normalSoilWRClass.ID_SamplePlusSampler, normalSoilWRClass, db);
                             }
                         }
                     }
@@ -733,7 +733,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 idsamples.Add(tacWRClass.ID_SamplePlusSampler);
-                                developmentClass.InizializeWaitingRoom(ddClass.TAC, tacWRClass.ID_SamplePlusSampler, tacWRClass, db);
+                                await developmentClass.InizializeWaitingRoom(ddClass.TAC, tacWRClass.ID_SamplePlusSampler, tacWRClass, db);
                             }
                         }
                     }
@@ -754,7 +754,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 idsamples.Add(forageMonitoringWRClass.ID_SamplePlusSampler);
-                                developmentClass.InizializeWaitingRoom(ddClass.ForageMonitoring, forageMonitoringWRClass.ID_SamplePlusSampler, forageMonitoringWRClass, db);
+                                await developmentClass.InizializeWaitingRoom(ddClass.ForageMonitoring, forageMonitoringWRClass.ID_SamplePlusSampler, forageMonitoringWRClass, db);
                             }
                         }
                     }
@@ -775,7 +775,7 @@ namespace ZentaRa.AppPages.DefaultClass
                             else
                             {
                                 idsamples.Add(wasteOrganicWRClass.ID_SamplePlusSampler);
-                                developmentClass.InizializeWaitingRoom(ddClass.WasteOrganic, wasteOrganicWRClass.ID_SamplePlusSampler, wasteOrganicWRClass, db);
+                                await developmentClass.InizializeWaitingRoom(ddClass.WasteOrganic, wasteOrganicWRClass.ID_SamplePlusSampler, wasteOrganicWRClass, db);
                             }
                         }
                     }

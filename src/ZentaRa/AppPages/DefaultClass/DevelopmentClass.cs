@@ -11,7 +11,7 @@ namespace ZentaRa.AppPages.DefaultClass
 {
     public partial class DevelopmentClass
     {
-        public async void InizializeWaitingRoom(string type,string IDSPS,object oClass,SQLiteAsyncConnection db)
+        public async Task InizializeWaitingRoom(string type,string IDSPS,object oClass,SQLiteAsyncConnection db)
         {
             try
             {
