@@ -126,6 +126,15 @@ public class SamplerTests
         Assert.IsType<ZentaRa.AppPages.MenuPages.AccountPages.ChangePasswordPage>(phone.Login(Rossi, RossiPassword));
         Assert.Contains("Attenzione | E'  necessario cambiare la password prima di continuare.", StandIn.Shown);
 
+        // The network drops while the change is confirmed: the cloud keeps the old password, so the next start asks again.
+        phone.Find<Entry>("txtOldPassword").Text = RossiPassword;
+        phone.Find<Entry>("txtNewPasswordOne").Text = phone.Find<Entry>("txtNewPasswordTwo").Text = "Raccolta2027";
+        StandIn.AlertResponder = (title, message, accept, cancel) => StandIn.Offline = title == "Conferma";
+        Click(phone, "btnSave");
+        StandIn.Offline = false;
+        StandIn.AlertResponder = (title, message, accept, cancel) => true;
+        Assert.IsType<ZentaRa.AppPages.MenuPages.AccountPages.ChangePasswordPage>(phone.Start());
+
         phone.Find<Entry>("txtOldPassword").Text = RossiPassword;
         phone.Find<Entry>("txtNewPasswordOne").Text = phone.Find<Entry>("txtNewPasswordTwo").Text = "Raccolta2027";
         Assert.IsType<LoginPage>(Click(phone, "btnSave"));

@@ -47,6 +47,7 @@ public partial class ChangePasswordPage : ContentPage
                     lblOldPassword.IsVisible = false;
                     if (txtNewPasswordOne.Text == txtNewPasswordTwo.Text)
                     {
+                        lblNewPassword.IsVisible = false;
                         DefaultClass.Develop.Security searchStrongPassword = new DefaultClass.Develop.Security();
                         if (searchStrongPassword.CheckIfPasswordIsSafety(txtNewPasswordOne.Text, credentialClass.Password))
                         {
@@ -68,14 +69,14 @@ public partial class ChangePasswordPage : ContentPage
                                     DBDefinition definition = new DBDefinition();
                                     bool answer = await dBOperation.UpdateParameterInDB(definition.CredentialCollection, credentialClass.DocumentId, values, null);
 
-                                    credentialClass.LastTimePasswordChanged = DateTime.Today;
-
-                                    SQLiteDBClass sQLiteDBClass = new SQLiteDBClass();
-                                    SQLiteAsyncConnection connection = sQLiteDBClass.QueryConfigWaitingRoom();
-                                    sQLiteDBClass.UpdateData(connection, credentialClass);
-
                                     if (answer)
                                     {
+                                        credentialClass.LastTimePasswordChanged = DateTime.Today;
+
+                                        SQLiteDBClass sQLiteDBClass = new SQLiteDBClass();
+                                        SQLiteAsyncConnection connection = sQLiteDBClass.QueryConfigWaitingRoom();
+                                        sQLiteDBClass.UpdateData(connection, credentialClass);
+
                                         string[] msg = messageBox.SuccessProcess();
                                         await DisplayAlert(msg[0], msg[1], msg[2]);
                                         Application.Current.MainPage = new NavigationPage(new Login.LoginPage());
@@ -118,6 +119,10 @@ public partial class ChangePasswordPage : ContentPage
         {
             ErrorClass errorClass = new ErrorClass();
             errorClass.PublicErrorInDB(ex.ToString());
+
+            MessageBoxClass messageBox = new MessageBoxClass();
+            string[] msg = messageBox.ErrorDuringProcess();
+            await DisplayAlert(msg[0], msg[1], msg[2]);
         }
     }
 }
