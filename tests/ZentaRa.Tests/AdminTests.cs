@@ -93,6 +93,7 @@ public class AdminTests
     {
         using var phone = new Device();
         phone.Put("CredentialCollection", "c-verdi", new { Code = "V02", User_DocumentId = "u-verdi", Image = "", Account_Type = "sampler", Name = "Luca", Surname = "Verdi", Email = "luca@example.it", Password = "x", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = Day });
+        phone.Put("CredentialCollection", "c-neri", new { Code = "V021", User_DocumentId = "u-neri", Image = "", Account_Type = "sampler", Name = "Giulia", Surname = "Neri", Email = "giulia@example.it", Password = "x", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = Day });
         Company(phone, "k1", "C100", "Cascina Rossa", "Lodi", "c-rossi");
         Company(phone, "k2", "C200", "Cascina Verde", "Pavia", "c-verdi");
         LoginAdmin(phone);

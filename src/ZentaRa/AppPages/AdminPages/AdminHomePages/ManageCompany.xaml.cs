@@ -43,9 +43,9 @@ namespace ZentaRa.AppPages.AdminPages.AdminHomePages
                     if (result[0] == "Sampler_Code")
                     {
                         result[0] = "Sampler_Document";
-                        if(credentialList.Where(x=>x.Code.Contains(result[1])).Count()>0)
+                        if(credentialList.Where(x=>x.Code == result[1]).Count()>0)
                         {
-                            result[1] = credentialList.Where(x => x.Code.Contains(result[1])).First().DocumentId;
+                            result[1] = credentialList.Where(x => x.Code == result[1]).First().DocumentId;
                         }
                     }
                     Console.WriteLine("result[0]" + result[0] + "; result[1]:" + result[1]);
