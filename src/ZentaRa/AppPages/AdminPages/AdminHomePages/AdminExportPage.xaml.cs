@@ -180,6 +180,12 @@ public partial class AdminExportPage : ContentPage
         {
             var errorClass = new ErrorClass();
             errorClass.PublicErrorInDB(ex.ToString());
+            lblCount.Text = "0";
+            collectionView.IsVisible = false; lblNoSamples.IsVisible = true;
+            SetDatas();
+            viewCenter.IsVisible = true; stkLoading.IsVisible = false;
+            var message = new MessageBoxClass().ErrorDuringProcess();
+            await DisplayAlert(message[0], message[1], message[2]);
         }
     }
 
