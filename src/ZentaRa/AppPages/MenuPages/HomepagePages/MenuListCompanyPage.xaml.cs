@@ -254,6 +254,14 @@ public partial class MenuListCompanyPage : ContentPage
             DefaultClass.ErrorClass errorClass = new DefaultClass.ErrorClass();
 
             errorClass.PublicErrorInDB(Ex.ToString());
+
+            DefaultClass.MessageBoxClass messageBoxClass = new DefaultClass.MessageBoxClass();
+
+            string[] message = messageBoxClass.ErrorDuringProcess();
+
+            await DisplayAlert(message[0], message[1], message[2]);
+
+            CreateLists();
         }
     }
 
