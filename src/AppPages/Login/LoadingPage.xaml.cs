@@ -387,6 +387,11 @@ namespace ZentaRa.AppPages.Login
             catch (Exception ex)
             {
                 errorClass.PublicErrorInDB(ex.ToString());
+
+                DefaultClass.MessageBoxClass messageBox = new DefaultClass.MessageBoxClass();
+                string[] boxMessage = messageBox.ErrorDuringProcess();
+
+                await DisplayAlert(boxMessage[0], boxMessage[1], boxMessage[2]);
             }
         }
 	}
