@@ -155,6 +155,8 @@ namespace ZentaRa.AppPages.AdminPages.AdminHomePages
             {
                 companyClass.DocumentId = await dBOperation.SetDataToDB(companyAdapt.GetCompanyModelFromClass(companyClass), dBDefinition.CompanyCollection);
                 ifIsSuccess = !string.IsNullOrEmpty(companyClass.DocumentId);
+                // Inserita: un nuovo salvataggio (es. dopo una condivisione non riuscita) la aggiorna
+                isNew = !ifIsSuccess;
             }
             else
             {
@@ -181,7 +183,10 @@ namespace ZentaRa.AppPages.AdminPages.AdminHomePages
                                 Sampler_Document_Share = checkBox.ClassId,
                                 Date_Share = DateTime.Today
                             };
-                            ifIsSuccess &= !string.IsNullOrEmpty(await dBOperation.SetDataToDB(companyShareAdapt.ConvertModelToCompanyShared(companyShare), dBDefinition.CompanyShareCollection));
+                            companyShare.DocumentId = await dBOperation.SetDataToDB(companyShareAdapt.ConvertModelToCompanyShared(companyShare), dBDefinition.CompanyShareCollection);
+                            ifIsSuccess &= !string.IsNullOrEmpty(companyShare.DocumentId);
+                            if (!string.IsNullOrEmpty(companyShare.DocumentId))
+                                companyShares.Add(companyShare);
                         }
                     }
                     else
