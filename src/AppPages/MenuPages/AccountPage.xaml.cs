@@ -67,7 +67,7 @@ public partial class AccountPage : ContentPage
                     {
                         stream.CopyTo(memory);
                         var imagePath = Path.Combine(FileSystem.CacheDirectory, fileResult.FileName);
-                        using (var newStream = File.OpenWrite(imagePath))
+                        using (var newStream = File.Create(imagePath))
                         {
                             memory.Position = 0;
                             await memory.CopyToAsync(newStream);
@@ -107,6 +107,11 @@ public partial class AccountPage : ContentPage
         {
             ErrorClass errorClass = new ErrorClass();
             errorClass.PublicErrorInDB(ex.ToString());
+
+            (sender as ImageButton).IsEnabled = true;
+            MessageBoxClass messageBoxClass = new MessageBoxClass();
+            var errorMessage = messageBoxClass.ErrorDuringProcess();
+            await DisplayAlert(errorMessage[0], errorMessage[1], errorMessage[2]);
         }
     }
 

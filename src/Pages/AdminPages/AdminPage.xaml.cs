@@ -74,7 +74,7 @@ namespace ZentaRa.AppPages.AdminPages
                         stream.CopyTo(ms);
 
                         string myFile = Path.Combine(FileSystem.CacheDirectory, result.FileName);
-                        using (FileStream localFileStream = File.OpenWrite(myFile))
+                        using (FileStream localFileStream = File.Create(myFile))
                         {
                             ms.Position = 0;
                             await ms.CopyToAsync(localFileStream);
@@ -101,6 +101,11 @@ namespace ZentaRa.AppPages.AdminPages
             {
                 ErrorClass errorClass = new();
                 errorClass.PublicErrorInDB(ex.ToString());
+
+                (sender as ImageButton)!.IsEnabled = true;
+                MessageBoxClass messageBox = new();
+                string[] msg = messageBox.ErrorDuringProcess();
+                await DisplayAlert(msg[0], msg[1], msg[2]);
             }
         }
 
