@@ -63,6 +63,11 @@ namespace ZentaRa.AppPages.Login
                 {
                     ErrorClass errorClass = new ErrorClass();
                     errorClass.PublicErrorInDB(ex.ToString());
+
+                    MessageBoxClass messageBox = new MessageBoxClass();
+                    string[] boxMessage = messageBox.ErrorDuringProcess();
+
+                    await DisplayAlert(boxMessage[0], boxMessage[1], boxMessage[2]);
                 }
             }
             else

@@ -289,6 +289,10 @@ public partial class AdminFindSamplePage : ContentPage
 		{
 			ErrorClass error = new ErrorClass();
 			error.PublicErrorInDB(ex.ToString());
+
+			MessageBoxClass messageBoxClass = new MessageBoxClass();
+			string[] msg = messageBoxClass.ErrorDuringProcess();
+			await DisplayAlert(msg[0], msg[1], msg[2]);
 		}
 	}
 }
