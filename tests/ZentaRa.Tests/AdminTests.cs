@@ -93,6 +93,7 @@ public class AdminTests
     {
         using var phone = new Device();
         phone.Put("CredentialCollection", "c-verdi", new { Code = "V02", User_DocumentId = "u-verdi", Image = "", Account_Type = "sampler", Name = "Luca", Surname = "Verdi", Email = "luca@example.it", Password = "x", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = Day });
+        phone.Put("CredentialCollection", "c-neri", new { Code = "V021", User_DocumentId = "u-neri", Image = "", Account_Type = "sampler", Name = "Giulia", Surname = "Neri", Email = "giulia@example.it", Password = "x", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = Day });
         Company(phone, "k1", "C100", "Cascina Rossa", "Lodi", "c-rossi");
         Company(phone, "k2", "C200", "Cascina Verde", "Pavia", "c-verdi");
         LoginAdmin(phone);
@@ -215,6 +216,12 @@ public class AdminTests
         var sheet = Sheet(phone, "suoli");
         Assert.Equal(("S100", "R01", "Cascina Rossa"), (sheet.Cell("A2").GetString(), sheet.Cell("B2").GetString(), sheet.Cell("E2").GetString()));
         Assert.True(sheet.Row(3).IsEmpty());
+
+        // A sample whose company has been deleted: the list comes back instead of loading for ever.
+        File.Delete(Path.Combine(phone.Store("CompanyCollection"), "k1.json"));
+        phone.Do(() => phone.Find<ImageButton>("btnFilter").SendClicked());
+        Press(phone, "btnFilter");
+        Assert.True(phone.Find<Grid>("viewCenter").IsVisible);
     }
 
     [Theory]

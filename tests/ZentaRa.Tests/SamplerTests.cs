@@ -128,6 +128,15 @@ public class SamplerTests
         Assert.IsType<ZentaRa.AppPages.MenuPages.AccountPages.ChangePasswordPage>(phone.Login(Rossi, RossiPassword));
         Assert.Contains("Attenzione | E'  necessario cambiare la password prima di continuare.", StandIn.Shown);
 
+        // The network drops while the change is confirmed: the cloud keeps the old password, so the next start asks again.
+        phone.Find<Entry>("txtOldPassword").Text = RossiPassword;
+        phone.Find<Entry>("txtNewPasswordOne").Text = phone.Find<Entry>("txtNewPasswordTwo").Text = "Raccolta2027";
+        StandIn.AlertResponder = (title, message, accept, cancel) => StandIn.Offline = title == "Conferma";
+        Click(phone, "btnSave");
+        StandIn.Offline = false;
+        StandIn.AlertResponder = (title, message, accept, cancel) => true;
+        Assert.IsType<ZentaRa.AppPages.MenuPages.AccountPages.ChangePasswordPage>(phone.Start());
+
         phone.Find<Entry>("txtOldPassword").Text = RossiPassword;
         phone.Find<Entry>("txtNewPasswordOne").Text = phone.Find<Entry>("txtNewPasswordTwo").Text = "Raccolta2027";
         Assert.IsType<LoginPage>(Click(phone, "btnSave"));
@@ -136,6 +145,17 @@ public class SamplerTests
         Assert.Equal("Raccolta2027", credential.GetProperty("Password").GetString());
         Assert.Equal(DateTime.Today, credential.GetProperty("LastTimePasswordChanged").GetDateTime().Date);
         Assert.IsType<MainPage>(phone.Login(Rossi, "Raccolta2027"));
+    }
+
+    // A sent sample whose company is no longer in CompanyCollection: the list still comes up instead of loading for ever.
+    [Fact]
+    public void CompanyListComesUpWhenASamplesCompanyIsGone()
+    {
+        using var phone = new Device();
+        Sample(phone, "SoilCollection", "R-1", "c-rossi");
+        phone.Login(Rossi, RossiPassword);
+        Tap(phone, "I MIEI SUOLI");
+        Assert.True(phone.Find<Grid>("viewCenter").IsVisible);
     }
 
     [Fact]
