@@ -217,11 +217,12 @@ public class AdminTests
         Assert.Equal(("S100", "R01", "Cascina Rossa"), (sheet.Cell("A2").GetString(), sheet.Cell("B2").GetString(), sheet.Cell("E2").GetString()));
         Assert.True(sheet.Row(3).IsEmpty());
 
-        // A sample whose company has been deleted: the list comes back instead of loading for ever.
+        // A sample whose company has been deleted is still listed, its company unknown.
         File.Delete(Path.Combine(phone.Store("CompanyCollection"), "k1.json"));
         phone.Do(() => phone.Find<ImageButton>("btnFilter").SendClicked());
         Press(phone, "btnFilter");
         Assert.True(phone.Find<Grid>("viewCenter").IsVisible);
+        Assert.Equal("1", phone.Find<Label>("lblCount").Text);
     }
 
     [Theory]

@@ -147,17 +147,6 @@ public class SamplerTests
         Assert.IsType<MainPage>(phone.Login(Rossi, "Raccolta2027"));
     }
 
-    // A sent sample whose company is no longer in CompanyCollection: the list still comes up instead of loading for ever.
-    [Fact]
-    public void CompanyListComesUpWhenASamplesCompanyIsGone()
-    {
-        using var phone = new Device();
-        Sample(phone, "SoilCollection", "R-1", "c-rossi");
-        phone.Login(Rossi, RossiPassword);
-        Tap(phone, "I MIEI SUOLI");
-        Assert.True(phone.Find<Grid>("viewCenter").IsVisible);
-    }
-
     [Fact]
     public void SamplerLogsOutFromSettings()
     {
