@@ -98,6 +98,8 @@ public class AdminTests
         LoginAdmin(phone);
         phone.TapText("Modifica azienda");
         phone.Do(() => phone.Find<ImageButton>("btnFilter").SendClicked());
+        phone.Do(() => phone.Find<Picker>("pckType").SelectedItem = "Sampler_Code");
+        Assert.IsType<ZentaRa.AppPages.DefaultView.FilterPages.AdminCompanyFilter>(Press(phone, "btnSearch"));
         phone.Do(() => { phone.Find<Picker>("pckType").SelectedItem = "Sampler_Code"; Press(phone, "btnQuery"); });
         var samplers = phone.Find<CollectionView>("collectionView");
         phone.Do(() => samplers.SelectedItem = ((IEnumerable<GenericModel>)samplers.ItemsSource).Single(g => g.Name == "Verdi Luca (V02)"));

@@ -39,6 +39,10 @@ public partial class AdminCompanyFilter : ContentPage
             string result = txtQuery.Text;
             if (pckType.SelectedItem.ToString() == "Sampler_Code")
             {
+                if (string.IsNullOrEmpty(result))
+                {
+                    return;
+                }
                 result = result.Split("(")[1].TrimEnd(')');
             }
             ckbResult.ClassId = pckType.SelectedItem.ToString() + defaultDefinitionClass.Separetor + result;
