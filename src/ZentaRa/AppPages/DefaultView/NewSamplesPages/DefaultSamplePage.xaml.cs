@@ -174,7 +174,10 @@ public partial class DefaultSamplePage : ContentPage
                     ErrorClass erClass = new();
                     erClass.PublicErrorInDB(er.ToString());
                 }
-                await Navigation.PushAsync(page);
+                if (page != null)
+                {
+                    await Navigation.PushAsync(page);
+                }
             }
             else
             {
