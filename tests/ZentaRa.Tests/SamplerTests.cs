@@ -224,6 +224,8 @@ public class SamplerTests
             Assert.IsType(listPage, Click(phone, "btnAway"));
             Assert.Equal(int.Parse(count), List(phone).ItemViews.Count);
             Assert.Equal(int.Parse(count), Drafts(phone, table));
+            phone.Do(() => phone.Find<SearchBar>("txtSearchbar").Text = "zz");
+            Assert.Empty(List(phone).ItemViews);
         }
         Assert.Contains("Conferma | Sono state trovate delle schede non completate. Vuoi continuare il completamento?", StandIn.Shown);
     }

@@ -94,10 +94,10 @@ public partial class NewForageListPage : ContentPage
                 forageWRClassResults = forageWRClass.Where(c => c.Id >= 0).ToList();
             else
                 forageWRClassResults = forageWRClass.Where(c => c.Id >= 0).Where(c =>
-                                  c.Reference.ToLower().Contains(searchText.ToLower()) ||
-                                  c.Contact_Name.ToLower().Contains(searchText.ToLower()) ||
-                                  c.Product.ToLower().Contains(searchText.ToLower()) ||
-                                  c.Contact_Code.ToLower().Contains(searchText.ToLower())
+                                  (c.Reference ?? "").ToLower().Contains(searchText.ToLower()) ||
+                                  (c.Contact_Name ?? "").ToLower().Contains(searchText.ToLower()) ||
+                                  (c.Product ?? "").ToLower().Contains(searchText.ToLower()) ||
+                                  (c.Contact_Code ?? "").ToLower().Contains(searchText.ToLower())
                             ).ToList();
 
             collectionView.ItemsSource = forageWRClassResults.OrderBy(c => c.NumberInList);

@@ -366,7 +366,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                 }
                 else
                 {
-                    normalSoilWRClassResults = normalSoilWRClass.Where(c => c.Id >= 0).Where(c => (c.Reference.ToLower().Contains(searchText) || c.Contact_Name.ToLower().Contains(searchText) || c.Field_Name.ToLower().Contains(searchText) || c.Contact_Code.ToLower().Contains(searchText))).ToList();
+                    normalSoilWRClassResults = normalSoilWRClass.Where(c => c.Id >= 0).Where(c => ((c.Reference ?? "").ToLower().Contains(searchText) || (c.Contact_Name ?? "").ToLower().Contains(searchText) || (c.Field_Name ?? "").ToLower().Contains(searchText) || (c.Contact_Code ?? "").ToLower().Contains(searchText))).ToList();
                 }
 
                 collectionView.ItemsSource = normalSoilWRClassResults.OrderBy(c => c.NumberInList);
@@ -379,7 +379,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                 }
                 else
                 {
-                    tacWRClassResults = tacWRClass.Where(c => c.Id >= 0).Where(c => (c.Reference.ToLower().Contains(searchText) || c.Contact_Name.ToLower().Contains(searchText) || c.Field_Name.ToLower().Contains(searchText) || c.Contact_Code.ToLower().Contains(searchText))).ToList();
+                    tacWRClassResults = tacWRClass.Where(c => c.Id >= 0).Where(c => ((c.Reference ?? "").ToLower().Contains(searchText) || (c.Contact_Name ?? "").ToLower().Contains(searchText) || (c.Field_Name ?? "").ToLower().Contains(searchText) || (c.Contact_Code ?? "").ToLower().Contains(searchText))).ToList();
                 }
 
                 collectionView.ItemsSource = tacWRClassResults.OrderBy(c => c.NumberInList);

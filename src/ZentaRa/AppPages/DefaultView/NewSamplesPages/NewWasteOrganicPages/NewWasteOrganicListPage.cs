@@ -85,10 +85,10 @@ public partial class NewWasteOrganicListPage : ContentPage
             {
                 searchText = searchText.ToLower();
                 wasteOrganicWRClassResults = wasteOrganicWRClass.Where(c => c.Id >= 0 && (
-                    c.Reference.ToLower().Contains(searchText) ||
-                    c.Contact_Name.ToLower().Contains(searchText) ||
-                    c.Product_Name.ToLower().Contains(searchText) ||
-                    c.Contact_Code.ToLower().Contains(searchText)
+                    (c.Reference ?? "").ToLower().Contains(searchText) ||
+                    (c.Contact_Name ?? "").ToLower().Contains(searchText) ||
+                    (c.Product_Name ?? "").ToLower().Contains(searchText) ||
+                    (c.Contact_Code ?? "").ToLower().Contains(searchText)
                 )
                 ).ToList();
             }
