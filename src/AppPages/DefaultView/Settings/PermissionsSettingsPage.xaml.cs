@@ -19,17 +19,17 @@ public partial class PermissionsSettingsPage : ContentPage
     }
     #endregion
     #region Metododi
-    private void SetDatas()
+    private async void SetDatas()
     {
         _IsEditable = false;
         PermissionQuery _clsPermission = new PermissionQuery();
-        CheckPermissionCamera(_clsPermission);
-        CheckPermissionStorageRead(_clsPermission);
-        CheckPermissionLocationWhenInUse(_clsPermission);
-        CheckPermissionFlashlight(_clsPermission);
+        await CheckPermissionCamera(_clsPermission);
+        await CheckPermissionStorageRead(_clsPermission);
+        await CheckPermissionLocationWhenInUse(_clsPermission);
+        await CheckPermissionFlashlight(_clsPermission);
         _IsEditable = true;
     }
-    private async void CheckPermissionCamera(PermissionQuery permissionQuery)
+    private async Task CheckPermissionCamera(PermissionQuery permissionQuery)
     {
         try
         {
@@ -38,6 +38,10 @@ public partial class PermissionsSettingsPage : ContentPage
                 swtCamera.IsToggled = true;
                 swtCamera.IsEnabled = false;
             }
+            else
+            {
+                swtCamera.IsToggled = false;
+            }
         }
         catch (System.Exception ex)
         {
@@ -45,7 +49,7 @@ public partial class PermissionsSettingsPage : ContentPage
             ex_var.PublicErrorInDB(ex.ToString());
         }
     }
-    private async void CheckPermissionStorageRead(PermissionQuery permissionQuery)
+    private async Task CheckPermissionStorageRead(PermissionQuery permissionQuery)
     {
         try
         {
@@ -54,21 +58,9 @@ public partial class PermissionsSettingsPage : ContentPage
                 swtMedia.IsToggled = true;
                 swtMedia.IsEnabled = false;
             }
-        }
-        catch (System.Exception ex)
-        {
-            ErrorClass ex_var = new ErrorClass();
-            ex_var.PublicErrorInDB(ex.ToString());
-        }
-    }
-    private async void CheckPermissionLocationWhenInUse(PermissionQuery permissionQuery)
-    {
-        try
-        {
-            if (await permissionQuery.CheckPermissionLocationWhenInUse() == PermissionStatus.Granted)
+            else
             {
-                swtLocation.IsToggled = true;
-                swtLocation.IsEnabled = false;
+                swtMedia.IsToggled = false;
             }
         }
         catch (System.Exception ex)
@@ -77,7 +69,27 @@ public partial class PermissionsSettingsPage : ContentPage
             ex_var.PublicErrorInDB(ex.ToString());
         }
     }
-    private async void CheckPermissionFlashlight(PermissionQuery permissionQuery)
+    private async Task CheckPermissionLocationWhenInUse(PermissionQuery permissionQuery)
+    {
+        try
+        {
+            if (await permissionQuery.CheckPermissionLocationWhenInUse() == PermissionStatus.Granted)
+            {
+                swtLocation.IsToggled = true;
+                swtLocation.IsEnabled = false;
+            }
+            else
+            {
+                swtLocation.IsToggled = false;
+            }
+        }
+        catch (System.Exception ex)
+        {
+            ErrorClass ex_var = new ErrorClass();
+            ex_var.PublicErrorInDB(ex.ToString());
+        }
+    }
+    private async Task CheckPermissionFlashlight(PermissionQuery permissionQuery)
     {
         try
         {
@@ -85,6 +97,10 @@ public partial class PermissionsSettingsPage : ContentPage
             {
                 swtTorch.IsToggled = true;
                 swtTorch.IsEnabled = false;
+            }
+            else
+            {
+                swtTorch.IsToggled = false;
             }
         }
         catch (System.Exception ex)
