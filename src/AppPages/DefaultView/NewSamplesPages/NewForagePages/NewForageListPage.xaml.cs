@@ -216,18 +216,18 @@ public partial class NewForageListPage : ContentPage
             string[] message = messageBox.NoConnection();
             if (await DisplayAlert(message[0], message[1], message[2], message[3]))
             {
-                MoveInWaitingRoom();
+                await MoveInWaitingRoom();
             }
         }
         SetEnable(true);
     }
 
-    private void btnWaiting_Clicked(object sender, EventArgs e)
+    private async void btnWaiting_Clicked(object sender, EventArgs e)
     {
-        MoveInWaitingRoom();
+        await MoveInWaitingRoom();
     }
 
-    private async void MoveInWaitingRoom()
+    private async Task MoveInWaitingRoom()
     {
         try
         {
@@ -245,13 +245,13 @@ public partial class NewForageListPage : ContentPage
             }
 
             CheckSamples();
-            SetEnable(true);
         }
         catch (Exception e)
         {
             ErrorClass err = new();
             err.PublicErrorInDB(e.ToString());
         }
+        SetEnable(true);
     }
 
     private async void btnCanc_Clicked(object sender, EventArgs e)

@@ -243,18 +243,18 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                 string[] messageC = messageBox.NoConnection();
                 if (await DisplayAlert(messageC[0], messageC[1], messageC[2], messageC[3]))
                 {
-                    MoveInWaitingRoom();
+                    await MoveInWaitingRoom();
                 }
             }
             SetEnable(true);
         }
 
-        private void btnWaiting_Clicked(object sender, EventArgs e)
+        private async void btnWaiting_Clicked(object sender, EventArgs e)
         {
-            MoveInWaitingRoom();
+            await MoveInWaitingRoom();
         }
 
-        private async void MoveInWaitingRoom()
+        private async Task MoveInWaitingRoom()
         {
             try
             {
@@ -284,14 +284,13 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     }
                 }
                 CheckSamples();
-
-                SetEnable(true);
             }
             catch (Exception ex)
             {
                 ErrorClass errorClass = new ErrorClass();
                 errorClass.PublicErrorInDB(ex.ToString());
             }
+            SetEnable(true);
         }
 
         private async void btnCanc_Clicked(object sender, EventArgs e)

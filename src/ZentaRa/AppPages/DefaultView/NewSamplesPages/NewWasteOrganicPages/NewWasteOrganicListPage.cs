@@ -198,18 +198,18 @@ public partial class NewWasteOrganicListPage : ContentPage
                 var res = await DisplayAlert(messageClass[0], messageClass[1], messageClass[2], messageClass[3]);
                 if (res)
                 {
-                    MoveInWaitingRoom();
+                    await MoveInWaitingRoom();
                 }
             }
             SetEnable(true);
         }
 
-        private void btnWaiting_Clicked(object sender, EventArgs e)
+        private async void btnWaiting_Clicked(object sender, EventArgs e)
         {
-            MoveInWaitingRoom();
+            await MoveInWaitingRoom();
         }
 
-        private async void MoveInWaitingRoom()
+        private async Task MoveInWaitingRoom()
         {
             SetEnable(false);
             var ddClass = new DefaultDefinitionClass();
