@@ -134,7 +134,7 @@ public partial class NewForageListPage : ContentPage
             string[] list = new string[forageWRClassResults.Count];
             foreach (ForageWRClass lbaw in forageWRClassResults)
             {
-                if (list.Contains(lbaw.Reference))
+                if (list.Take(indexNumber).Contains(lbaw.Reference))
                 {
                     foundSameReference = true;
                     break;

@@ -112,7 +112,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     string[] refeList = new string[normalSoilWRClassResults.Count];
                     foreach (NormalSoilWRClass item in normalSoilWRClassResults)
                     {
-                        if (refeList.Contains(item.Reference))
+                        if (refeList.Take(numList).Contains(item.Reference))
                         {
                             stopProcedure = true;
                             break;
@@ -163,7 +163,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     string[] refeList = new string[tacWRClassResults.Count];
                     foreach (TACWRClass item in tacWRClassResults)
                     {
-                        if (refeList.Contains(item.Reference))
+                        if (refeList.Take(numList).Contains(item.Reference))
                         {
                             stopProcedure = true;
                             break;

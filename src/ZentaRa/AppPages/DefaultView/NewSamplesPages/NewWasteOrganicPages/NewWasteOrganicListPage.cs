@@ -125,7 +125,7 @@ public partial class NewWasteOrganicListPage : ContentPage
                 string[] references = new string[wasteOrganicWRClassResults.Count];
                 foreach (SamplesWaitingRoom.WasteOrganicWRClass element in wasteOrganicWRClassResults)
                 {
-                    if (references.Contains(element.Reference))
+                    if (references.Take(arraySize).Contains(element.Reference))
                     {
                         hasDuplicates = true;
                         break;
