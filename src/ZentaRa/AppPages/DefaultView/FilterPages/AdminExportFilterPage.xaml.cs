@@ -65,8 +65,12 @@ namespace ZentaRa.AppPages.DefaultView.FilterPages
         /// </summary>
         private async void btnFilter_Clicked(object sender, EventArgs e)
         {
-            ckbFilter.ClassId = await GetDatas();
-            ckbFilter.IsChecked = true;
+            string filter = await GetDatas();
+            if (!string.IsNullOrEmpty(filter))
+            {
+                ckbFilter.ClassId = filter;
+                ckbFilter.IsChecked = true;
+            }
         }
 
         /// <summary>
