@@ -52,9 +52,9 @@ public partial class WRFilterPage : ContentPage
 				btnCompany.Text = defaultCompany;
 				if (!string.IsNullOrEmpty(filters[0]))
 				{
-					if (waitingRoomClasses.Where(c => c.Contact_Code.Contains(filters[0])).Count() > 0)
+					if (waitingRoomClasses.Where(c => c.Contact_Code == filters[0]).Count() > 0)
 					{
-						var comComp = waitingRoomClasses.Where(c => c.Contact_Code.Contains(filters[0])).First();
+						var comComp = waitingRoomClasses.Where(c => c.Contact_Code == filters[0]).First();
 						btnCompany.Text = $"({comComp.Contact_Code}) {comComp.Contact_Name}";
 					}
 				}
