@@ -116,20 +116,26 @@ public partial class ReadKMLFile : ContentPage
     
     private static string ExtractKMLFromKMZ(string kmzFilePath)
     {
+        string tempDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
         try
         {
-            string tempDirectory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
             Directory.CreateDirectory(tempDirectory);
             ZipFile.ExtractToDirectory(kmzFilePath, tempDirectory);
             string kmlFilePath = Directory.GetFiles(tempDirectory, "*.kml", SearchOption.AllDirectories).FirstOrDefault();
             string kmlContent = File.ReadAllText(kmlFilePath);
-            Directory.Delete(tempDirectory, true);
             return kmlContent;
         }
         catch (Exception)
         {
             // Handle any exceptions (e.g., file not found, access denied, format error)
             return null;
+        }
+        finally
+        {
+            if (Directory.Exists(tempDirectory))
+            {
+                Directory.Delete(tempDirectory, true);
+            }
         }
     }
     
