@@ -13,7 +13,7 @@ namespace ZentaRa.AppPages.DefaultView.FilterPages
 {
     public partial class MapFilterPage : ContentPage
     {
-        private List<CompleteSamplerModel> SamplersList;
+        private List<CompleteSamplerModel> SamplersList = new List<CompleteSamplerModel>();
 
         private CompleteCompanyModel completeCompanyModel;
 
