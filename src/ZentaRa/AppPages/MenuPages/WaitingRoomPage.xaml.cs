@@ -62,7 +62,7 @@ public partial class WaitingRoomPage : ContentPage
                 Console.WriteLine("filters[0]: " + filters[0]);
                 Temp =
                     string.IsNullOrEmpty(filters[0]) ? Temp :
-                    Temp.Where(c => c.Contact_Code.Contains(filters[0])).ToList();
+                    Temp.Where(c => c.Contact_Code == filters[0]).ToList();
                 if (Temp.Count > 0)
                 {
                     string[] filtersSwitch = filters[1].Split(ddClass.SeparetorTwo);
