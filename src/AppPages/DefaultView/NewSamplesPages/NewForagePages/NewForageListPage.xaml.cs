@@ -94,10 +94,10 @@ public partial class NewForageListPage : ContentPage
                 forageWRClassResults = forageWRClass.Where(c => c.Id >= 0).ToList();
             else
                 forageWRClassResults = forageWRClass.Where(c => c.Id >= 0).Where(c =>
-                                  c.Reference.ToLower().Contains(searchText.ToLower()) ||
-                                  c.Contact_Name.ToLower().Contains(searchText.ToLower()) ||
-                                  c.Product.ToLower().Contains(searchText.ToLower()) ||
-                                  c.Contact_Code.ToLower().Contains(searchText.ToLower())
+                                  (c.Reference ?? "").ToLower().Contains(searchText.ToLower()) ||
+                                  (c.Contact_Name ?? "").ToLower().Contains(searchText.ToLower()) ||
+                                  (c.Product ?? "").ToLower().Contains(searchText.ToLower()) ||
+                                  (c.Contact_Code ?? "").ToLower().Contains(searchText.ToLower())
                             ).ToList();
 
             collectionView.ItemsSource = forageWRClassResults.OrderBy(c => c.NumberInList);
@@ -134,7 +134,7 @@ public partial class NewForageListPage : ContentPage
             string[] list = new string[forageWRClassResults.Count];
             foreach (ForageWRClass lbaw in forageWRClassResults)
             {
-                if (list.Contains(lbaw.Reference))
+                if (list.Take(indexNumber).Contains(lbaw.Reference))
                 {
                     foundSameReference = true;
                     break;
@@ -216,18 +216,18 @@ public partial class NewForageListPage : ContentPage
             string[] message = messageBox.NoConnection();
             if (await DisplayAlert(message[0], message[1], message[2], message[3]))
             {
-                MoveInWaitingRoom();
+                await MoveInWaitingRoom();
             }
         }
         SetEnable(true);
     }
 
-    private void btnWaiting_Clicked(object sender, EventArgs e)
+    private async void btnWaiting_Clicked(object sender, EventArgs e)
     {
-        MoveInWaitingRoom();
+        await MoveInWaitingRoom();
     }
 
-    private async void MoveInWaitingRoom()
+    private async Task MoveInWaitingRoom()
     {
         try
         {
@@ -245,13 +245,13 @@ public partial class NewForageListPage : ContentPage
             }
 
             CheckSamples();
-            SetEnable(true);
         }
         catch (Exception e)
         {
             ErrorClass err = new();
             err.PublicErrorInDB(e.ToString());
         }
+        SetEnable(true);
     }
 
     private async void btnCanc_Clicked(object sender, EventArgs e)

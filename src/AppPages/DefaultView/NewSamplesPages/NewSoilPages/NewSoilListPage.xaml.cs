@@ -112,7 +112,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     string[] refeList = new string[normalSoilWRClassResults.Count];
                     foreach (NormalSoilWRClass item in normalSoilWRClassResults)
                     {
-                        if (refeList.Contains(item.Reference))
+                        if (refeList.Take(numList).Contains(item.Reference))
                         {
                             stopProcedure = true;
                             break;
@@ -163,7 +163,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     string[] refeList = new string[tacWRClassResults.Count];
                     foreach (TACWRClass item in tacWRClassResults)
                     {
-                        if (refeList.Contains(item.Reference))
+                        if (refeList.Take(numList).Contains(item.Reference))
                         {
                             stopProcedure = true;
                             break;
@@ -243,18 +243,18 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                 string[] messageC = messageBox.NoConnection();
                 if (await DisplayAlert(messageC[0], messageC[1], messageC[2], messageC[3]))
                 {
-                    MoveInWaitingRoom();
+                    await MoveInWaitingRoom();
                 }
             }
             SetEnable(true);
         }
 
-        private void btnWaiting_Clicked(object sender, EventArgs e)
+        private async void btnWaiting_Clicked(object sender, EventArgs e)
         {
-            MoveInWaitingRoom();
+            await MoveInWaitingRoom();
         }
 
-        private async void MoveInWaitingRoom()
+        private async Task MoveInWaitingRoom()
         {
             try
             {
@@ -284,14 +284,13 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                     }
                 }
                 CheckSamples();
-
-                SetEnable(true);
             }
             catch (Exception ex)
             {
                 ErrorClass errorClass = new ErrorClass();
                 errorClass.PublicErrorInDB(ex.ToString());
             }
+            SetEnable(true);
         }
 
         private async void btnCanc_Clicked(object sender, EventArgs e)
@@ -366,7 +365,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                 }
                 else
                 {
-                    normalSoilWRClassResults = normalSoilWRClass.Where(c => c.Id >= 0).Where(c => (c.Reference.ToLower().Contains(searchText) || c.Contact_Name.ToLower().Contains(searchText) || c.Field_Name.ToLower().Contains(searchText) || c.Contact_Code.ToLower().Contains(searchText))).ToList();
+                    normalSoilWRClassResults = normalSoilWRClass.Where(c => c.Id >= 0).Where(c => ((c.Reference ?? "").ToLower().Contains(searchText) || (c.Contact_Name ?? "").ToLower().Contains(searchText) || (c.Field_Name ?? "").ToLower().Contains(searchText) || (c.Contact_Code ?? "").ToLower().Contains(searchText))).ToList();
                 }
 
                 collectionView.ItemsSource = normalSoilWRClassResults.OrderBy(c => c.NumberInList);
@@ -379,7 +378,7 @@ namespace ZentaRa.AppPages.DefaultView.NewSamplesPages.NewSoilPages
                 }
                 else
                 {
-                    tacWRClassResults = tacWRClass.Where(c => c.Id >= 0).Where(c => (c.Reference.ToLower().Contains(searchText) || c.Contact_Name.ToLower().Contains(searchText) || c.Field_Name.ToLower().Contains(searchText) || c.Contact_Code.ToLower().Contains(searchText))).ToList();
+                    tacWRClassResults = tacWRClass.Where(c => c.Id >= 0).Where(c => ((c.Reference ?? "").ToLower().Contains(searchText) || (c.Contact_Name ?? "").ToLower().Contains(searchText) || (c.Field_Name ?? "").ToLower().Contains(searchText) || (c.Contact_Code ?? "").ToLower().Contains(searchText))).ToList();
                 }
 
                 collectionView.ItemsSource = tacWRClassResults.OrderBy(c => c.NumberInList);

@@ -85,10 +85,10 @@ public partial class NewWasteOrganicListPage : ContentPage
             {
                 searchText = searchText.ToLower();
                 wasteOrganicWRClassResults = wasteOrganicWRClass.Where(c => c.Id >= 0 && (
-                    c.Reference.ToLower().Contains(searchText) ||
-                    c.Contact_Name.ToLower().Contains(searchText) ||
-                    c.Product_Name.ToLower().Contains(searchText) ||
-                    c.Contact_Code.ToLower().Contains(searchText)
+                    (c.Reference ?? "").ToLower().Contains(searchText) ||
+                    (c.Contact_Name ?? "").ToLower().Contains(searchText) ||
+                    (c.Product_Name ?? "").ToLower().Contains(searchText) ||
+                    (c.Contact_Code ?? "").ToLower().Contains(searchText)
                 )
                 ).ToList();
             }
@@ -125,7 +125,7 @@ public partial class NewWasteOrganicListPage : ContentPage
                 string[] references = new string[wasteOrganicWRClassResults.Count];
                 foreach (SamplesWaitingRoom.WasteOrganicWRClass element in wasteOrganicWRClassResults)
                 {
-                    if (references.Contains(element.Reference))
+                    if (references.Take(arraySize).Contains(element.Reference))
                     {
                         hasDuplicates = true;
                         break;
@@ -198,18 +198,18 @@ public partial class NewWasteOrganicListPage : ContentPage
                 var res = await DisplayAlert(messageClass[0], messageClass[1], messageClass[2], messageClass[3]);
                 if (res)
                 {
-                    MoveInWaitingRoom();
+                    await MoveInWaitingRoom();
                 }
             }
             SetEnable(true);
         }
 
-        private void btnWaiting_Clicked(object sender, EventArgs e)
+        private async void btnWaiting_Clicked(object sender, EventArgs e)
         {
-            MoveInWaitingRoom();
+            await MoveInWaitingRoom();
         }
 
-        private async void MoveInWaitingRoom()
+        private async Task MoveInWaitingRoom()
         {
             SetEnable(false);
             var ddClass = new DefaultDefinitionClass();
