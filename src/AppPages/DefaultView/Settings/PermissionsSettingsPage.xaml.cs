@@ -38,10 +38,6 @@ public partial class PermissionsSettingsPage : ContentPage
                 swtCamera.IsToggled = true;
                 swtCamera.IsEnabled = false;
             }
-            else
-            {
-                swtCamera.IsToggled = false;
-            }
         }
         catch (System.Exception ex)
         {
@@ -57,10 +53,6 @@ public partial class PermissionsSettingsPage : ContentPage
             {
                 swtMedia.IsToggled = true;
                 swtMedia.IsEnabled = false;
-            }
-            else
-            {
-                swtMedia.IsToggled = false;
             }
         }
         catch (System.Exception ex)
@@ -78,10 +70,6 @@ public partial class PermissionsSettingsPage : ContentPage
                 swtLocation.IsToggled = true;
                 swtLocation.IsEnabled = false;
             }
-            else
-            {
-                swtLocation.IsToggled = false;
-            }
         }
         catch (System.Exception ex)
         {
@@ -97,10 +85,6 @@ public partial class PermissionsSettingsPage : ContentPage
             {
                 swtTorch.IsToggled = true;
                 swtTorch.IsEnabled = false;
-            }
-            else
-            {
-                swtTorch.IsToggled = false;
             }
         }
         catch (System.Exception ex)
