@@ -142,6 +142,11 @@ public class AdminTests
         phone.TapText("Foraggio - Prodotti");
         phone.Do(() => phone.Page.Descendants().OfType<ImageButton>().Last().SendClicked());
         Assert.True(phone.Find<Switch>("swcTox").IsToggled);
+        StandIn.AlertResponder = (title, message, accept, cancel) => false;
+        Press(phone, "btnSave");
+        Assert.IsType<ZentaRa.AppPages.Forms.ParameterForm>(phone.Page);
+        Assert.DoesNotContain(StandIn.Shown, s => s.StartsWith("Attenzione"));
+        StandIn.AlertResponder = (title, message, accept, cancel) => true;
         phone.Do(() => { phone.Find<Switch>("swcBiogas").IsToggled = true; Press(phone, "btnSave"); });
         Assert.Empty(phone.Loop.Errors);
         Assert.Contains(phone.Page.Descendants().OfType<Label>(), l => l.Text == "Mais");

@@ -129,6 +129,8 @@ public partial class ParameterForm : ContentPage
 
                     success = await dBOperation.UpdateParameterInDB(collectionName, documentID, pairs);
                 }
+                else
+                    return;
             }
             if (success)
             {
