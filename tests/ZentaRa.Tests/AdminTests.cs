@@ -59,8 +59,10 @@ public class AdminTests
         Assert.DoesNotContain(phone.Rows<CredentialClass>(), c => c.IsLogin);
     }
 
-    [Fact]
-    public void AdminCreatesSampler()
+    [Theory]
+    [InlineData("sampler")]
+    [InlineData("admin")]
+    public void AdminCreatesUser(string type)
     {
         using var phone = new Device();
         LoginAdmin(phone);
@@ -68,7 +70,7 @@ public class AdminTests
         phone.Do(() => phone.Find<ImageButton>("btnAddUser").SendClicked());
         phone.Do(() =>
         {
-            phone.Find<Picker>("pckUserType").SelectedItem = "sampler";
+            phone.Find<Picker>("pckUserType").SelectedItem = type;
             phone.Find<Entry>("txtName").Text = "Luca";
             phone.Find<Entry>("txtSurname").Text = "Verdi";
             phone.Find<Entry>("txtCode").Text = "V02";
@@ -79,13 +81,33 @@ public class AdminTests
         Assert.Contains("Messaggio | Operazione eseguita correttamente.", StandIn.Shown);
         var credential = phone.Documents("CredentialCollection").Single(d => d.GetProperty("Code").GetString() == "V02");
         Assert.Equal("luca.verdi@example.it", credential.GetProperty("Email").GetString());
-        Assert.Equal("Luca", credential.GetProperty("Password").GetString());
+        Assert.Equal(("Luca", type), (credential.GetProperty("Password").GetString(), credential.GetProperty("Account_Type").GetString()));
         var local = phone.Rows<CredentialClass>().Single(c => c.Code == "V02");
         var user = phone.Rows<UserDBClass>().Single();
         Assert.Equal(credential.GetProperty("User_DocumentId").GetString(), user.DocumentId);
         Assert.Equal((local.DocumentId, local.DocumentId), (user.User_Document, user.User_Can_Load));
         var stored = File.ReadAllText(Path.Combine(phone.Store("UserCollection"), user.DocumentId + ".json"));
         Assert.Contains($"\"User_Document\": \"{local.DocumentId}\"", stored);
+    }
+
+    // UserForm on existing users: the allowed list takes the sampler picked (R01, not R011 that contains it); a new account type is saved.
+    [Fact]
+    public void AdminEditsAllowedListAndAccountType()
+    {
+        using var phone = new Device();
+        phone.Put("UserCollection", "u-neri", new { User_Document = "c-neri", User_Can_Load = "c-neri", Devices = "" });
+        phone.Put("CredentialCollection", "c-neri", new { Code = "R011", User_DocumentId = "u-neri", Image = "", Account_Type = "sampler", Name = "Aldo", Surname = "Neri", Email = "aldo.neri@example.it", Password = "Campioni2026", IsLogin = false, IsAdminLogin = false, LastTimePasswordChanged = Day });
+        LoginAdmin(phone);
+        phone.TapText("Modifica utente");
+        void Edit(string user) => phone.Do(() => { phone.Page.Descendants().OfType<ImageButton>().Single(b => b.ClassId == user).SendClicked(); phone.Find<ImageButton>("imgEdit").SendClicked(); });
+        Edit("u-neri");
+        phone.Do(() => phone.Find<ImageButton>("btnAdd").SendClicked());
+        phone.Do(() => phone.Find<CollectionView>("collectionView").SelectedItem = ((IEnumerable<GenericModel>)phone.Find<CollectionView>("collectionView").ItemsSource).Single(g => g.Name == "Rossi Mario-R01"));
+        phone.Do(() => phone.Find<ImageButton>("imgSave").SendClicked());
+        Assert.Equal("c-neri§c-rossi", phone.Documents("UserCollection").Single(d => d.GetProperty("User_Document").GetString() == "c-neri").GetProperty("User_Can_Load").GetString());
+        Edit("u-rossi");
+        phone.Do(() => { phone.Find<Picker>("pckUserType").SelectedItem = "admin"; phone.Find<ImageButton>("imgSave").SendClicked(); });
+        Assert.Equal("admin", phone.Documents("CredentialCollection").Single(d => d.GetProperty("Code").GetString() == "R01").GetProperty("Account_Type").GetString());
     }
 
     [Fact]

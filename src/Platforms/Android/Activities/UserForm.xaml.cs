@@ -202,10 +202,10 @@ public partial class UserForm : ContentPage
 				{
 					credentialClass = new CredentialClass()
 					{
-						Account_Type = pckUserType.SelectedItem.ToString(),
 						Image = string.Empty
 					};
 				}
+				credentialClass.Account_Type = pckUserType.SelectedItem.ToString();
 				credentialClass.Name = txtName.Text;
 				credentialClass.Surname = txtSurname.Text;
 				credentialClass.Code = txtCode.Text;
@@ -246,7 +246,7 @@ public partial class UserForm : ContentPage
                     }
 					else
 					{
-						if(credentialClass.Account_Type == accPClass.AT_Sampler)
+						if(credentialClass.Account_Type == accPClass.AT_Sampler || credentialClass.Account_Type == accPClass.AT_Admin)
 						{
                             credentialClass.User_DocumentId = documentOfDB;
 							credentialClass.LastTimePasswordChanged = DateTime.SpecifyKind(DateTime.Today.AddYears(-100), DateTimeKind.Utc);
@@ -291,7 +291,7 @@ public partial class UserForm : ContentPage
 						}
 						else
 						{
-							ifIsSuccess = true;
+							ifIsSuccess = await dBOperation.UpdateDataInDB(credentialClass, dBDefinition.CredentialCollection, credentialClass.DocumentId);
 						}
 					}
 				}
@@ -381,11 +381,11 @@ public partial class UserForm : ContentPage
                 if (args.CurrentSelection.First() is GenericModel newModel)
                 {
                     string[] temp = newModel.Name.Split("-");
-                    if (credentialsClassList.Where(x => x.Code.Contains(temp[temp.Length - 1].Trim())).Count() > 0)
+                    if (credentialsClassList.Where(x => x.Code == temp[temp.Length - 1].Trim()).Count() > 0)
                     {
                         DefaultDefinitionClass ddClass = new DefaultDefinitionClass();
-                        userDBClass.User_Can_Load = string.IsNullOrEmpty(userDBClass.User_Can_Load) ? credentialsClassList.Where(x => x.Code.Contains(temp[temp.Length - 1].Trim())).First().DocumentId
-                         : userDBClass.User_Can_Load + ddClass.Separetor + credentialsClassList.Where(x => x.Code.Contains(temp[temp.Length - 1].Trim())).First().DocumentId;
+                        userDBClass.User_Can_Load = string.IsNullOrEmpty(userDBClass.User_Can_Load) ? credentialsClassList.Where(x => x.Code == temp[temp.Length - 1].Trim()).First().DocumentId
+                         : userDBClass.User_Can_Load + ddClass.Separetor + credentialsClassList.Where(x => x.Code == temp[temp.Length - 1].Trim()).First().DocumentId;
                         CreateBlockList(userDBClass, credentialsClassList, ckbEditing.IsChecked);
                     }
                 }
