@@ -284,7 +284,7 @@ public partial class UserForm : ContentPage
                                 }
 								else
 								{
-									await dBOperation.DeleteInDB(dBDefinition.CredentialCollection, credentialClass.DocumentId);
+									await dBOperation.UpdateDataInDB(await new SQLiteDBClass().QueryConfigWaitingRoom().FindAsync<CredentialClass>(credentialClass.DocumentId), dBDefinition.CredentialCollection, credentialClass.DocumentId);
                                     ifIsSuccess = false;
                                 }
                             }
