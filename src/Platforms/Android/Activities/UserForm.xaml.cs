@@ -158,7 +158,7 @@ public partial class UserForm : ContentPage
                                 CreateBlockList(userDBClass, credentialsClassList, ckbEditing.IsChecked);
                             }
                         };
-                        gridTemp.Add(imageButton);
+                        gridTemp.Add(imageButton, 1, 0);
                     }
 
                     viewTemp.Add(gridTemp);
@@ -172,6 +172,7 @@ public partial class UserForm : ContentPage
                     viewWhoCanSee.IsVisible = false;
                 }
             }
+            viewWhoCanSee.IsVisible = viewNames.Children.Count > 0;
         }
     }
 
