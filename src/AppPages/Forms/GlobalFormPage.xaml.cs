@@ -185,7 +185,7 @@ namespace ZentaRa.AppPages.Forms
 
                                 if (await dBOperation.SetDataDB(soilAdapt.GetSoilModelFromClass(soil), dBDefinition.SoilCollection, nswrc.Reference))
                                 {
-                                    Send();
+                                    await Send();
 
                                 }
                                 else
@@ -217,7 +217,7 @@ namespace ZentaRa.AppPages.Forms
 
                                 if (await dBOperation.SetDataDB(tacAdapter.GetTACModelFromClass(tac), dBDefinition.TACCollection, tacrwc.Reference))
                                 {
-                                    Send();
+                                    await Send();
 
                                 }
                                 else
@@ -250,7 +250,7 @@ namespace ZentaRa.AppPages.Forms
 
                                 if (await dBOperation.SetDataDB(forageAdapter.GetForageModelFromClass(forage), dBDefinition.ForageMonitoringCollection, forageWRClass.Reference))
                                 {
-                                    Send();
+                                    await Send();
 
                                 }
                                 else
@@ -283,7 +283,7 @@ namespace ZentaRa.AppPages.Forms
 
                                 if (await dBOperation.SetDataDB(wasteAdapter.GetWasteModelFromClass(waste), dBDefinition.WasteOrganicCollection, waste.Reference))
                                 {
-                                    Send();
+                                    await Send();
 
                                 }
                                 else
@@ -332,14 +332,14 @@ namespace ZentaRa.AppPages.Forms
         /// <summary>
         /// Method that shows message when sample is sent successfully
         /// </summary>
-        private async void Send()
+        private async Task Send()
         {
             MessageBoxClass messageBox = new MessageBoxClass();
 
             string[] values = messageBox.ReferenceSuccess("");
             await DisplayAlert(values[0], values[1], values[2]);
 
-            GoToDelete();
+            await GoToDelete();
         }
 
         /// <summary>
@@ -353,14 +353,14 @@ namespace ZentaRa.AppPages.Forms
             if (await DisplayAlert(values[0], values[1], values[2], values[3]))
             {
                 SetEnable(false);
-                GoToDelete();
+                await GoToDelete();
             }
         }
 
         /// <summary>
         /// Method that delete sample page operation
         /// </summary>
-        private async void GoToDelete()
+        private async Task GoToDelete()
         {
             try
             {
@@ -538,10 +538,10 @@ namespace ZentaRa.AppPages.Forms
                         {
                             nswrc.IsInWaitingRoom = true;
                             nswrc.LastModify = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Utc);
-                            SaveData(nswrc.ID_SamplePlusSampler, nswrc.Contact_Code, nswrc.Contact_Name, nswrc.Reference, nswrc.Field_Name);
+                            await SaveData(nswrc.ID_SamplePlusSampler, nswrc.Contact_Code, nswrc.Contact_Name, nswrc.Reference, nswrc.Field_Name);
                             if (connection)
                             {
-                                conn.SetAllWaitingSamplesInDB(nswrc, dBDefinition.WaitingSoilCollection, nswrc.ID_SamplePlusSampler);
+                                await conn.SetAllWaitingSamplesInDB(nswrc, dBDefinition.WaitingSoilCollection, nswrc.ID_SamplePlusSampler);
                             }
                         }
 
@@ -558,10 +558,10 @@ namespace ZentaRa.AppPages.Forms
                         {
                             tacrwc.IsInWaitingRoom = true;
                             tacrwc.LastModify = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Utc);
-                            SaveData(tacrwc.ID_SamplePlusSampler, tacrwc.Contact_Code, tacrwc.Contact_Name, tacrwc.Reference, tacrwc.Field_Name);
+                            await SaveData(tacrwc.ID_SamplePlusSampler, tacrwc.Contact_Code, tacrwc.Contact_Name, tacrwc.Reference, tacrwc.Field_Name);
                             if (connection)
                             {
-                                conn.SetAllWaitingSamplesInDB(tacrwc, dBDefinition.WaitingTACCollection, tacrwc.ID_SamplePlusSampler);
+                                await conn.SetAllWaitingSamplesInDB(tacrwc, dBDefinition.WaitingTACCollection, tacrwc.ID_SamplePlusSampler);
                             }
                         }
                         sqliteDBClass.UpdateData(db, tacrwc);
@@ -577,10 +577,10 @@ namespace ZentaRa.AppPages.Forms
                         {
                             foragerwc.IsInWaitingRoom = true;
                             foragerwc.LastModify = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Utc);
-                            SaveData(foragerwc.ID_SamplePlusSampler, foragerwc.Contact_Code, foragerwc.Contact_Name, foragerwc.Reference, foragerwc.Product);
+                            await SaveData(foragerwc.ID_SamplePlusSampler, foragerwc.Contact_Code, foragerwc.Contact_Name, foragerwc.Reference, foragerwc.Product);
                             if (connection)
                             {
-                                conn.SetAllWaitingSamplesInDB(foragerwc, dBDefinition.WaitingForageMonitoringCollection, foragerwc.ID_SamplePlusSampler);
+                                await conn.SetAllWaitingSamplesInDB(foragerwc, dBDefinition.WaitingForageMonitoringCollection, foragerwc.ID_SamplePlusSampler);
                             }
                         }
 
@@ -597,10 +597,10 @@ namespace ZentaRa.AppPages.Forms
                         {
                             wowrc.IsInWaitingRoom = true;
                             wowrc.LastModify = DateTime.SpecifyKind(DateTime.Now, DateTimeKind.Utc);
-                            SaveData(wowrc.ID_SamplePlusSampler, wowrc.Contact_Code, wowrc.Contact_Name, wowrc.Reference, wowrc.Product_Name);
+                            await SaveData(wowrc.ID_SamplePlusSampler, wowrc.Contact_Code, wowrc.Contact_Name, wowrc.Reference, wowrc.Product_Name);
                             if (connection)
                             {
-                                conn.SetAllWaitingSamplesInDB(wowrc, dBDefinition.WaitingWasteOrganicCollection, wowrc.ID_SamplePlusSampler);
+                                await conn.SetAllWaitingSamplesInDB(wowrc, dBDefinition.WaitingWasteOrganicCollection, wowrc.ID_SamplePlusSampler);
                             }
                         }
 
@@ -620,7 +620,7 @@ namespace ZentaRa.AppPages.Forms
             }
         }
 
-        private async void SaveData(string ID_SamplePlusSampler, string Contact_Code, string Contact_Name, string Reference, string Field_Name)
+        private async Task SaveData(string ID_SamplePlusSampler, string Contact_Code, string Contact_Name, string Reference, string Field_Name)
         {
             var query = db.Table<WaitingRoomClass>();
             if (await query.Where(c => c.Id_Sample == ID_SamplePlusSampler).CountAsync() > 0)
