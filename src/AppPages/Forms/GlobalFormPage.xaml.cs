@@ -423,6 +423,10 @@ namespace ZentaRa.AppPages.Forms
                 ErrorClass errorClass = new ErrorClass();
 
                 errorClass.PublicErrorInDB(error.ToString());
+
+                SetEnable(true);
+                string[] values = new MessageBoxClass().ErrorDuringProcess();
+                await DisplayAlert(values[0], values[1], values[2]);
             }
             
         }
@@ -501,6 +505,10 @@ namespace ZentaRa.AppPages.Forms
                 ErrorClass errorClass = new ErrorClass();
 
                 errorClass.PublicErrorInDB(error.ToString());
+
+                SetEnable(true);
+                string[] values = new MessageBoxClass().ErrorDuringProcess();
+                await DisplayAlert(values[0], values[1], values[2]);
             }
         }
 
@@ -617,6 +625,10 @@ namespace ZentaRa.AppPages.Forms
                 ErrorClass errorClass = new ErrorClass();
 
                 errorClass.PublicErrorInDB(error.ToString());
+
+                SetEnable(true);
+                string[] values = new MessageBoxClass().ErrorDuringProcess();
+                await DisplayAlert(values[0], values[1], values[2]);
             }
         }
 
