@@ -248,7 +248,8 @@ public class AccountAndDeviceTests
         if (mustUpdate) Assert.Equal("È necessario scaricare gli aggiornamenti..", Assert.IsType<LoadingPage>(phone.Page).FindByName<Label>("lblDownloading").Text);
     }
 
-    // Job 22: the scan button of the soil, forage and waste forms opens CameraPage; the barcode read becomes the sample reference.
+    // Job 22: the scan button of the soil, forage and waste forms opens CameraPage; the barcode read becomes the sample reference,
+    // and only CameraPage closes when the camera reports the barcode twice before the app handles it.
     [Theory]
     [InlineData("btnSoil", "btnNormalSoil")]
     [InlineData("btnForage", "btnForageMonitoring")]
@@ -261,7 +262,7 @@ public class AccountAndDeviceTests
         var scan = form.Descendants().OfType<ImageButton>().Single(b => b.Source?.ToString() == "File: qrcode.ico");
         phone.Do(() => scan.SendClicked());
         var camera = Assert.IsType<CameraPage>(phone.Page);
-        phone.Do(() => camera.GetScannerView.Detect("RIF-2026-7"));
+        phone.Do(() => { camera.GetScannerView.Detect("RIF-2026-7"); camera.GetScannerView.Detect("RIF-2026-7"); });
 
         Assert.Equal("DefaultSamplePage", phone.Page.GetType().Name);
         Assert.Single(form.Descendants().OfType<Entry>(), e => e.Text == "RIF-2026-7");

@@ -19,8 +19,11 @@ namespace ZentaRa.AppPages.Camera
 
         private void CameraBarcodeReaderView_BarcodesDetected(object sender, BarcodeDetectionEventArgs e)
         {
-            FlashTurnOff();
-            Camera.IsDetecting = false;
+            Dispatcher.Dispatch(() =>
+            {
+                FlashTurnOff();
+                Camera.IsDetecting = false;
+            });
         }
 
         private void btnTurnCamera_Clicked(object sender, EventArgs e)

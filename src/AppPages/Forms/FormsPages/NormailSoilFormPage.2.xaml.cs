@@ -10,10 +10,11 @@ public partial class NormailSoilFormPage : ContentView
 {
     void OnBarcodesDetected(object sender, BarcodeDetectionEventArgs e)
     {
+        ((CameraBarcodeReaderView)sender).BarcodesDetected -= OnBarcodesDetected;
         Dispatcher.Dispatch(() =>
         {
             txtReference.Text = e.Results[0].Value;
-            Navigation.PopAsync();
+            Navigation.PopModalAsync();
         });
     }
     private async void Burton_OnClicked(object sender, EventArgs e)

@@ -149,6 +149,7 @@ public partial class WasteOrganicPage : ContentView
 
 	void bdw(object sender, ZXing.Net.Maui.BarcodeDetectionEventArgs e)
 	{
+		((ZXing.Net.Maui.Controls.CameraBarcodeReaderView)sender).BarcodesDetected -= bdw;
 		Dispatcher.Dispatch(() =>
 		{
 			txtReference.Text = e.Results[0].Value;

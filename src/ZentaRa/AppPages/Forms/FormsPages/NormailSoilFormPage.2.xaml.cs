@@ -297,14 +297,19 @@ public partial class NormailSoilFormPage : ContentView
         { 
             Camera.CameraPage control = new Camera.CameraPage();
             await App.Current.MainPage.Navigation.PushModalAsync(control);
-            control.GetScannerView.BarcodesDetected += (s, b) => End_Command(s, b.Results[0].Value);
+            EventHandler<ZXing.Net.Maui.BarcodeDetectionEventArgs> detected = null;
+            detected = (s, b) => { control.GetScannerView.BarcodesDetected -= detected; End_Command(s, b.Results[0].Value); };
+            control.GetScannerView.BarcodesDetected += detected;
         }
     }
     private void End_Command(object sender, string e)
     {
-        frmCompanyName.BackgroundColor = Colors.Transparent;
-        txtReference.Text = e; 
-        App.Current.MainPage.Navigation.PopModalAsync(true); 
+        Dispatcher.Dispatch(() =>
+        {
+            frmCompanyName.BackgroundColor = Colors.Transparent;
+            txtReference.Text = e; 
+            App.Current.MainPage.Navigation.PopModalAsync(true); 
+        });
     }
     #region LOCK_UNLOCK
 

@@ -9,6 +9,7 @@ public partial class MonitoringForagePage : ContentView
 {
     private void OnBarcodeDetected(object sender, BarcodeDetectionEventArgs e)
     {
+        ((ZXing.Net.Maui.Controls.CameraBarcodeReaderView)sender).BarcodesDetected -= OnBarcodeDetected;
         Dispatcher.Dispatch(() =>
         {
             txtReference.Text = e.Results[0].Value;
