@@ -44,7 +44,7 @@ public partial class NormailSoilFormPage : ContentView
         _formData.Reference = txtReference.Text;
         _formData.Field_Name = txtFieldName.Text;
         _formData.Type = pckType.SelectedItem != null ? pckType.SelectedItem.ToString() : "";
-        _formData.Samples_Date = dtpSampleDate.Date.ToString("dd/MM/yyyy");
+        _formData.Samples_Date = dtpSampleDate.Date.ToString("yyyy-MM-dd");
         _formData.Latitude = txtLatitude.Text;
         _formData.Longitude = txtLongitude.Text;
         _formData.IfLivestockFarm = ckbLivestockFarm.IsToggled ? "TRUE" : "FALSE";
@@ -121,7 +121,7 @@ public partial class NormailSoilFormPage : ContentView
         string uID = Preferences.Get("codice", "");
 
         Query forms = _firestoreDb.Collection("SoilNormalData");
-        QuerySnapshot c = await forms.WhereArrayContains("Id", uID).OrderBy("Samples_Date").GetSnapshotAsync();
+        QuerySnapshot c = await forms.WhereEqualTo("UID", uID).OrderBy("Samples_Date").GetSnapshotAsync();
 
         foreach (var docum in c.Documents)
         {
@@ -139,7 +139,7 @@ public partial class NormailSoilFormPage : ContentView
         FirestoreDb _firestoreDb = FirestoreDb.Create(AppConstants.ProjectId);
         CollectionReference collection = _firestoreDb.Collection("SoilNormalData");
 
-        QuerySnapshot snapshot = await collection.GetSnapshotAsync();
+        QuerySnapshot snapshot = await collection.WhereEqualTo("UID", Preferences.Get("codice", "")).GetSnapshotAsync();
 
         foreach (DocumentSnapshot document in snapshot.Documents)
         {
@@ -162,7 +162,7 @@ public partial class NormailSoilFormPage : ContentView
     {
         FirestoreDb _firestoreDb = FirestoreDb.Create(AppConstants.ProjectId);
         CollectionReference collection = _firestoreDb.Collection("SoilNormalData");
-        QuerySnapshot snapshot = await collection.GetSnapshotAsync();
+        QuerySnapshot snapshot = await collection.WhereEqualTo("UID", Preferences.Get("codice", "")).GetSnapshotAsync();
 
         if (snapshot.Count > 0)
         {
@@ -181,7 +181,7 @@ public partial class NormailSoilFormPage : ContentView
                     foreach (var docum in c.Documents)
                     {
                         CommonFormModel Res = docum.ConvertTo<CommonFormModel>();
-                        DocumentReference docRef = _firestoreDb.Collection("SoilNormalData").Document(Res.Samples_Date + Res.Reference);
+                        DocumentReference docRef = _firestoreDb.Collection("SoilNormalData").Document((Res.Samples_Date + Res.Reference).Replace("/", "-"));
 
                         Dictionary<string, object> update = new Dictionary<string, object>
                         {
@@ -201,7 +201,7 @@ public partial class NormailSoilFormPage : ContentView
     {
         FirestoreDb _firestoreDb = FirestoreDb.Create(AppConstants.ProjectId);
         CollectionReference collection = _firestoreDb.Collection("SoilNormalData");
-        QuerySnapshot snapshot = await collection.GetSnapshotAsync();
+        QuerySnapshot snapshot = await collection.WhereEqualTo("UID", Preferences.Get("codice", "")).GetSnapshotAsync();
 
         foreach (DocumentSnapshot document in snapshot.Documents)
         {
@@ -262,7 +262,7 @@ public partial class NormailSoilFormPage : ContentView
                 Button_2 = formData.Button_2
             };
 
-            DocumentReference document = _firestoreDb.Collection("SoilNormalData").Document(formData.Samples_Date + formData.Reference);
+            DocumentReference document = _firestoreDb.Collection("SoilNormalData").Document((formData.Samples_Date + formData.Reference).Replace("/", "-"));
 
             recipe.ListCrop.RemoveAll(x => string.IsNullOrWhiteSpace(x.Coltura));
             await document.SetAsync(recipe);
@@ -397,8 +397,11 @@ public partial class NormailSoilFormPage : ContentView
                 this.ckbWaitingroom.IsChecked = true;
             }
         }
-        catch(Exception)
+        catch(Exception ex)
         {
+            new DefaultClass.ErrorClass().PublicErrorInDB(ex.ToString());
+            string[] values = new DefaultClass.MessageBoxClass().ErrorDuringProcess();
+            await App.Current.MainPage.DisplayAlert(values[0], values[1], values[2]);
         }
     }
     #endregion
