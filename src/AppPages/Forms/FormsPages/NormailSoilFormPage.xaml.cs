@@ -305,8 +305,8 @@ public partial class NormailSoilFormPage : ContentView
                 if (coordinate.Contains(";"))
                 {
                     string[] lstCoordinate = coordinate.Split(";".ToCharArray());
-                    txtLatitude.Text = lstCoordinate[0].Length > 12 ? lstCoordinate[0].Substring(0, 11) : lstCoordinate[0];
-                    txtLongitude.Text = lstCoordinate[1].Length > 12 ? lstCoordinate[1].Substring(0, 11) : lstCoordinate[1];
+                    txtLatitude.Text = lstCoordinate[0].Length > 12 ? lstCoordinate[0].Substring(0, 12) : lstCoordinate[0];
+                    txtLongitude.Text = lstCoordinate[1].Length > 12 ? lstCoordinate[1].Substring(0, 12) : lstCoordinate[1];
                     isRetrieved = true;
                 }
             }

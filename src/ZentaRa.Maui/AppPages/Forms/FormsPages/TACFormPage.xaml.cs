@@ -267,8 +267,8 @@ public partial class TACFormPage : ContentView
                     string[] coordinate = page.GetCoordinate().Split(';');
 
                     //cleanning value
-                    txtLatitude.Text = (coordinate[0].Length > 12) ? coordinate[0].Substring(0, 11) : coordinate[0];
-                    txtLongitude.Text = (coordinate[1].Length > 12) ? coordinate[1].Substring(0, 11) : coordinate[1];
+                    txtLatitude.Text = (coordinate[0].Length > 12) ? coordinate[0].Substring(0, 12) : coordinate[0];
+                    txtLongitude.Text = (coordinate[1].Length > 12) ? coordinate[1].Substring(0, 12) : coordinate[1];
 
                     setBingMapValue = true;
                 }
