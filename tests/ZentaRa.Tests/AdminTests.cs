@@ -200,7 +200,9 @@ public class AdminTests
         LoginAdmin(phone);
         phone.TapText("Cerca campione");
         phone.Do(() => phone.Find<ImageButton>("btnCamera").SendClicked());
-        phone.Do(() => Assert.IsType<CameraPage>(phone.Page).GetScannerView.Detect("s100"));
+        // The camera reports the barcode on two frames: only CameraPage closes.
+        phone.Do(() => { var reader = Assert.IsType<CameraPage>(phone.Page).GetScannerView; reader.Detect("s100"); reader.Detect("s100"); });
+        Assert.Equal("AdminFindSamplePage", phone.Page.GetType().Name);
         Assert.Equal("s100", phone.Find<Entry>("txtReference").Text);
         phone.Do(() => phone.Find<ImageButton>("btnSearchCompany").SendClicked());
         Assert.Equal(("Rossi Mario (R01)", "Spedito"), (phone.Find<Label>("lblSampler").Text, phone.Find<Label>("lblStatus").Text));

@@ -16,6 +16,7 @@ public partial class AdminFindSamplePage : ContentPage
 
 	private void OnBarcodesDetected(object sender, BarcodeDetectionEventArgs e)
 	{
+		((ZXing.Net.Maui.Controls.CameraBarcodeReaderView)sender).BarcodesDetected -= OnBarcodesDetected;
 		this.Dispatcher.Dispatch(() =>
 		{
 			txtReference.Text = e.Results[0].Value;
