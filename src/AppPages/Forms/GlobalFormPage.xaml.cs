@@ -315,7 +315,7 @@ namespace ZentaRa.AppPages.Forms
                 string[] values = messageBox.NoConnection();
                 if (await DisplayAlert(values[0], values[1], values[2], values[3]))
                 {
-                    MoveInWaitingRoom();
+                    await MoveInWaitingRoom();
                 }
 
             }
@@ -431,15 +431,15 @@ namespace ZentaRa.AppPages.Forms
             
         }
 
-        private void btnWaitingRoom_Clicked(object sender, EventArgs e)
+        private async void btnWaitingRoom_Clicked(object sender, EventArgs e)
         {
-            MoveInWaitingRoom();
+            await MoveInWaitingRoom();
         }
 
         /// <summary>
         /// Method that move sample position in waiting room
         /// </summary>
-        public async void MoveInWaitingRoom()
+        public async Task MoveInWaitingRoom()
         {
             SetEnable(false);
 
