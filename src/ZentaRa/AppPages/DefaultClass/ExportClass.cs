@@ -89,6 +89,11 @@ namespace ZentaRa.AppPages.DefaultClass
                         {
                             if (!string.IsNullOrEmpty(FertName[j]))
                             {
+                                if (!string.IsNullOrEmpty(Description) && !Description.EndsWith(". "))
+                                {
+                                    Description += "; ";
+                                }
+
                                 Description += $"{FertName[j]}, {(string.IsNullOrEmpty(FertPeriod[j]) ? defaultDefinitionClass.NotIndicated : FertPeriod[j])}, {(string.IsNullOrEmpty(FertFrequency[j]) ? defaultDefinitionClass.NotIndicated : FertFrequency[j])}, {(string.IsNullOrEmpty(FertQuantity[j]) ? defaultDefinitionClass.NotIndicated : FertQuantity[j])}";
                             }
                         }
