@@ -49,10 +49,10 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                     databaseFS = await GetDBConnection();
                 }
 
-                DBDefinition fbcdn = new();
+                DBDefinition dbDefinition = new();
                 try
                 {
-                    Query citiesQuery = databaseFS.Collection(fbcdn.UserCollection);
+                    Query citiesQuery = databaseFS.Collection(dbDefinition.UserCollection);
                     QuerySnapshot citiesQuerySnapshot = await citiesQuery.GetSnapshotAsync();
 
                     if (citiesQuerySnapshot != null)

@@ -31,8 +31,8 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                     var usernamelist = await gus.GetWhoCanSee(username);
                     if (usernamelist != null)
                     {
-                        DBDefinition fbcdn = new();
-                        return await databaseFS.Collection(collectionName).WhereIn(fbcdn.Sampler_Document, usernamelist).GetSnapshotAsync();
+                        DBDefinition dbDefinition = new();
+                        return await databaseFS.Collection(collectionName).WhereIn(dbDefinition.Sampler_Document, usernamelist).GetSnapshotAsync();
                     }
                 }
                 catch (Exception ex)

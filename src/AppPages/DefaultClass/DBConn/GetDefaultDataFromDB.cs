@@ -14,8 +14,8 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 	{
 		public async void GetAndStoreCrop(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -66,7 +66,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -76,13 +76,13 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 
 		public async void GetAndStoreIbrid(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -132,7 +132,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -142,13 +142,13 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 
 		public async void GetOrganicFertOrgName(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -198,7 +198,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -208,12 +208,12 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 		public async void GetOrganicFertOrgPeriod(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -263,7 +263,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -273,12 +273,12 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 		public async void GetOrganicFertOrgFrequency(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -328,7 +328,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -338,13 +338,13 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 
 		public async void GetProductsForage(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -402,7 +402,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -412,13 +412,13 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 
 		public async void GetAndStoreMicrobiologicalAdditive(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -468,7 +468,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -478,13 +478,13 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 
 		public async void GetAndStoreForageIbridVariety(FirestoreDb databaseFS, string collection, string field)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
 			try
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
@@ -534,7 +534,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 							count++;
 							double percentual = count * 100 / documentSnapshot.Count;
-							xDev.SetLoadingValue(percentual);
+							developmentClass.SetLoadingValue(percentual);
 						}
 					}
 				}
@@ -544,21 +544,21 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 				ErrorClass err = new ErrorClass();
 				err.PublicErrorInDB(ex.ToString());
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 		}
 
 		public async Task<bool> GetCompanyList(FirestoreDb databaseFS, string firstValue, string collection, string secondField, DateTime lastModify)
 		{
-			DevelopmentClass xDev = new DevelopmentClass();
-			xDev.SetLoadingValue(0);
-			DBConnection DAConn = new DBConnection();
+			DevelopmentClass developmentClass = new DevelopmentClass();
+			developmentClass.SetLoadingValue(0);
+			DBConnection dbConnection = new DBConnection();
 
 			if(databaseFS == null)
 			{
-				databaseFS = await DAConn.GetDBConnection();
+				databaseFS = await dbConnection.GetDBConnection();
 			}
 
-			if (await DAConn.TestConnection(databaseFS))
+			if (await dbConnection.TestConnection(databaseFS))
 			{
 				DBOperation DBOp = new DBOperation();
 				
@@ -618,7 +618,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 								count++;
 								double percentual = count * 100 / documentSnapshot.Count;
-								xDev.SetLoadingValue(percentual);
+								developmentClass.SetLoadingValue(percentual);
 							}
 						}
 						
@@ -715,7 +715,7 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 							}
 						}
 
-						xDev.SetLoadingValue(100);
+						developmentClass.SetLoadingValue(100);
 						return documentSnapshot.Count > 0;
 					}
 				}
@@ -725,20 +725,20 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 					errClass.PublicErrorInDB(err.ToString());
 				}
 			}
-			xDev.SetLoadingValue(100);
+			developmentClass.SetLoadingValue(100);
 			return false;
 		}
 
 		public async Task<bool> GetSharedCompanyList(FirestoreDb databaseFS = null)
 		{
-			DBConnection DAConn = new DBConnection();
+			DBConnection dbConnection = new DBConnection();
 
 			if (databaseFS == null)
 			{
-				databaseFS = await DAConn.GetDBConnection();
+				databaseFS = await dbConnection.GetDBConnection();
 			}
 
-			if (await DAConn.TestConnection(databaseFS))
+			if (await dbConnection.TestConnection(databaseFS))
 			{
 				SQLiteDBClass DBClass = new SQLiteDBClass();
 				SQLiteAsyncConnection db = DBClass.QueryConfigWaitingRoom();
@@ -788,9 +788,9 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
 
 		public async void GetUsersUnderBoss(FirestoreDb databaseFS, string collection, string[] canLoad, string userDocument)
 		{
-			DBConnection DAConn = new DBConnection();
+			DBConnection dbConnection = new DBConnection();
 
-			if (await DAConn.TestConnection(databaseFS))
+			if (await dbConnection.TestConnection(databaseFS))
 			{
 				try
 				{

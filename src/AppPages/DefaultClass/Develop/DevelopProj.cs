@@ -19,15 +19,15 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
             {
                 bool companyFound = false;
 
-                var fg = new SQLiteDBClass();
-                var questo = await fg.QueryConfigWaitingRoom().Table<ModelClass.CompanyClass>().ToListAsync();
-                if (questo != null)
+                var sqliteDBClass = new SQLiteDBClass();
+                var companyList = await sqliteDBClass.QueryConfigWaitingRoom().Table<ModelClass.CompanyClass>().ToListAsync();
+                if (companyList != null)
                 {
-                    if (questo.Count > 0)
+                    if (companyList.Count > 0)
                     {
-                        if (questo.Where(x => x.DocumentId == documentID).Count() > 0)
+                        if (companyList.Where(x => x.DocumentId == documentID).Count() > 0)
                         {
-                            var company = questo.Where(x => x.DocumentId == documentID).First();
+                            var company = companyList.Where(x => x.DocumentId == documentID).First();
                             result.Company_Code = company.Contact_Code;
                             result.Company_Name = company.Contact_Name;
                             companyFound = true;
@@ -44,9 +44,9 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
                     if (snapshot != null && snapshot.Exists)
                     {
 
-                        var query = snapshot.ConvertTo<CompanyModel>();
-                        result.Company_Code = query.Contact_Code;
-                        result.Company_Name = query.Contact_Name;
+                        var companyModel = snapshot.ConvertTo<CompanyModel>();
+                        result.Company_Code = companyModel.Contact_Code;
+                        result.Company_Name = companyModel.Contact_Name;
                     }
                 }
             }
@@ -70,15 +70,15 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
             {
                 bool samplerFound = false;
 
-                var fg = new SQLiteDBClass();
-                var questo = await fg.QueryConfigWaitingRoom().Table<ModelClass.CredentialClass>().ToListAsync();
-                if (questo != null)
+                var sqliteDBClass = new SQLiteDBClass();
+                var credentialList = await sqliteDBClass.QueryConfigWaitingRoom().Table<ModelClass.CredentialClass>().ToListAsync();
+                if (credentialList != null)
                 {
-                    if (questo.Count > 0)
+                    if (credentialList.Count > 0)
                     {
-                        if (questo.Where(x => x.DocumentId == documentID).Count() > 0)
+                        if (credentialList.Where(x => x.DocumentId == documentID).Count() > 0)
                         {
-                            var sampler = questo.Where(x => x.DocumentId == documentID).First();
+                            var sampler = credentialList.Where(x => x.DocumentId == documentID).First();
                             result.Sampler_Code = sampler.Code;
                             result.Sampler_Name = sampler.Surname + " " + sampler.Name;
                             samplerFound = true;
@@ -95,9 +95,9 @@ namespace ZentaRa.AppPages.DefaultClass.Develop
                     if (snapshot != null && snapshot.Exists)
                     {
 
-                        var query = snapshot.ConvertTo<ModelClass.CredentialClass>();
-                        result.Sampler_Code = query.Code;
-                        result.Sampler_Name = query.Surname + " " + query.Name;
+                        var credentialClass = snapshot.ConvertTo<ModelClass.CredentialClass>();
+                        result.Sampler_Code = credentialClass.Code;
+                        result.Sampler_Name = credentialClass.Surname + " " + credentialClass.Name;
                     }
                 }
             }

@@ -9,8 +9,8 @@ namespace ZentaRa.AppPages.DefaultClass.User
     {
         public async Task<CredentialClass> GetCredential()
         {
-            var fg = new SQLiteDBClass();
-            var t = await fg.QueryConfigWaitingRoom().Table<CredentialClass>().Where(c => c.IsLogin == true).ToListAsync();
+            var sqliteDBClass = new SQLiteDBClass();
+            var t = await sqliteDBClass.QueryConfigWaitingRoom().Table<CredentialClass>().Where(c => c.IsLogin == true).ToListAsync();
             if (t.Count > 0)
             {
                 return t.First();
@@ -21,8 +21,8 @@ namespace ZentaRa.AppPages.DefaultClass.User
         {
             try
             {
-                var fg = new SQLiteDBClass();
-                var t = await fg.QueryConfigWaitingRoom().Table<CredentialClass>().Where(c => c.IsLogin == true).ToListAsync();
+                var sqliteDBClass = new SQLiteDBClass();
+                var t = await sqliteDBClass.QueryConfigWaitingRoom().Table<CredentialClass>().Where(c => c.IsLogin == true).ToListAsync();
                 if (t.Count > 0)
                 {
                     return t.First().Code;
@@ -41,8 +41,8 @@ namespace ZentaRa.AppPages.DefaultClass.User
         {
             try
             {
-                var fg = new SQLiteDBClass();
-                var db = fg.QueryConfigWaitingRoom();
+                var sqliteDBClass = new SQLiteDBClass();
+                var db = sqliteDBClass.QueryConfigWaitingRoom();
                 var query = db.Table<CredentialClass>();
 
                 if (await query.Where(x => x.IsLogin == true).CountAsync() > 0)
@@ -71,8 +71,8 @@ namespace ZentaRa.AppPages.DefaultClass.User
         {
             try
             {
-                var fg = new SQLiteDBClass();
-                var db = fg.QueryConfigWaitingRoom();
+                var sqliteDBClass = new SQLiteDBClass();
+                var db = sqliteDBClass.QueryConfigWaitingRoom();
                 var query = db.Table<CredentialClass>();
 
                 var lst = new List<CredentialClass>();
@@ -98,8 +98,8 @@ namespace ZentaRa.AppPages.DefaultClass.User
         {
             try
             {
-                var fg = new SQLiteDBClass();
-                var db = fg.QueryConfigWaitingRoom();
+                var sqliteDBClass = new SQLiteDBClass();
+                var db = sqliteDBClass.QueryConfigWaitingRoom();
                 await db.CreateTableAsync<UserDBClass>();
                 var query = db.Table<UserDBClass>();
                 var lst = new List<UserDBClass>();
