@@ -260,15 +260,15 @@ namespace ZentaRa.AppPages.DefaultClass
             await SetLoginToFalse(db, sqliteDBClass);
             CheckAccountType(credentialClass);
 
-            ApplicationCurrentProprietiesClass defaultDefinitionClass = new ApplicationCurrentProprietiesClass();
-            if (credentialClass.Account_Type == defaultDefinitionClass.AT_Sampler)
+            ApplicationCurrentProprietiesClass applicationCurrentProprieties = new ApplicationCurrentProprietiesClass();
+            if (credentialClass.Account_Type == applicationCurrentProprieties.AT_Sampler)
             {
                 credentialClass.IsLogin = true;
                 credentialClass.IsAdminLogin = false;
             }
             else
             {
-                Preferences.Set(defaultDefinitionClass.IfAdminLogin, true);
+                Preferences.Set(applicationCurrentProprieties.IfAdminLogin, true);
                 credentialClass.IsAdminLogin = true;
                 credentialClass.IsLogin = false;
             }
@@ -318,11 +318,11 @@ namespace ZentaRa.AppPages.DefaultClass
 
         public void CheckAccountType(CredentialClass credentialDBModel)
         {
-            ApplicationCurrentProprietiesClass defaultDefinitionClass = new ApplicationCurrentProprietiesClass();
+            ApplicationCurrentProprietiesClass applicationCurrentProprieties = new ApplicationCurrentProprietiesClass();
 
-            Preferences.Set(defaultDefinitionClass.Account_Type, credentialDBModel.Account_Type);
+            Preferences.Set(applicationCurrentProprieties.Account_Type, credentialDBModel.Account_Type);
 
-            if (credentialDBModel.Account_Type != defaultDefinitionClass.AT_Sampler)
+            if (credentialDBModel.Account_Type != applicationCurrentProprieties.AT_Sampler)
             {
                 GetAllSamplers();
             }
@@ -430,11 +430,11 @@ namespace ZentaRa.AppPages.DefaultClass
 
             if (await dBConnection.TestConnection(databaseFS))
             {
-                ApplicationCurrentProprietiesClass defaultDefinitionClass = new ApplicationCurrentProprietiesClass();
+                ApplicationCurrentProprietiesClass applicationCurrentProprieties = new ApplicationCurrentProprietiesClass();
                 try
                 {
                     DBOperation dBOperation = new DBOperation();
-                    QuerySnapshot m_Snapshot = await dBOperation.GetCollectionUsingWhere(dBDefinition.CredentialCollection, dBDefinition.Account_Type, defaultDefinitionClass.AT_Sampler, null);
+                    QuerySnapshot m_Snapshot = await dBOperation.GetCollectionUsingWhere(dBDefinition.CredentialCollection, dBDefinition.Account_Type, applicationCurrentProprieties.AT_Sampler, null);
                     if (m_Snapshot != null)
                     {
                         List<DocumentSnapshot> documents = m_Snapshot.Documents.ToList();
@@ -465,7 +465,7 @@ namespace ZentaRa.AppPages.DefaultClass
 
             if (await dBConnection.TestConnection(databaseFS))
             {
-                ApplicationCurrentProprietiesClass defaultDefinitionClass = new ApplicationCurrentProprietiesClass();
+                ApplicationCurrentProprietiesClass applicationCurrentProprieties = new ApplicationCurrentProprietiesClass();
                 try
                 {
                     QuerySnapshot m_Snapshot = await databaseFS.Collection(dBDefinition.UserCollection).GetSnapshotAsync();

@@ -74,9 +74,9 @@ namespace ZentaRa.AppPages.DefaultClass.Adapter
                 Sawing = forageModel.Sawing
             };
             var complete_Company = new Develop.CompleteCompany();
-            var complete_SamplerModel = await complete_Company.GetCompanyFromDocumentID(forageDBClass.Contact_Document);
-            forageDBClass.Contact_Code = complete_SamplerModel.Company_Code;
-            forageDBClass.Contact_Name = complete_SamplerModel.Company_Name;
+            var complete_CompanyModel = await complete_Company.GetCompanyFromDocumentID(forageDBClass.Contact_Document);
+            forageDBClass.Contact_Code = complete_CompanyModel.Company_Code;
+            forageDBClass.Contact_Name = complete_CompanyModel.Company_Name;
 
             var complete_Sampler = new Develop.CompleteSampler();
             var complete_Adviser = await complete_Sampler.GetSamplerFromDocumentID(forageDBClass.Sampler_Document);

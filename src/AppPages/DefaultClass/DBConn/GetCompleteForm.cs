@@ -45,8 +45,8 @@ namespace ZentaRa.AppPages.DefaultClass.DBConn
                 if (doc is not null && doc.Count > 0)
                 {
                     var viewData = doc.Documents.First().ConvertTo<TACModel>();
-                    TACAdapter soilAdapt = new TACAdapter();
-                    return await soilAdapt.GetTACWRClassFromModel(viewData, true);
+                    TACAdapter tacAdapter = new TACAdapter();
+                    return await tacAdapter.GetTACWRClassFromModel(viewData, true);
                 }
             }
             catch (Exception ex)
