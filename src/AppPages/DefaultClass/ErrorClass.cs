@@ -11,7 +11,6 @@ using Microsoft.Maui.Devices;
 using Newtonsoft.Json;
 using SQLite;
 using Timer = System.Timers.Timer;
-using ErrorModelClass = ZentaRa.AppPages.ModelClass.ErrorModelClass;
 
 namespace ZentaRa.AppPages.DefaultClass
 {
