@@ -252,15 +252,15 @@ public partial class UserForm : ContentPage
                             credentialClass.User_DocumentId = documentOfDB;
 							credentialClass.LastTimePasswordChanged = DateTime.SpecifyKind(DateTime.Today.AddYears(-100), DateTimeKind.Utc);
 
-							string ifIsSuccess2 = await dBOperation.SetDataToDB(credentialClass, dBDefinition.CredentialCollection);
-							if(string.IsNullOrEmpty(ifIsSuccess2))
+							string credentialDocumentOfDB = await dBOperation.SetDataToDB(credentialClass, dBDefinition.CredentialCollection);
+							if(string.IsNullOrEmpty(credentialDocumentOfDB))
 							{
 								ifIsSuccess = false;
                             }
 							else
 							{
-								credentialClass.DocumentId = userDBClass.User_Document = ifIsSuccess2;
-								userDBClass.User_Can_Load = string.IsNullOrEmpty(tempUserList) ? ifIsSuccess2 : ifIsSuccess2 + ddClass.Separetor + tempUserList;
+								credentialClass.DocumentId = userDBClass.User_Document = credentialDocumentOfDB;
+								userDBClass.User_Can_Load = string.IsNullOrEmpty(tempUserList) ? credentialDocumentOfDB : credentialDocumentOfDB + ddClass.Separetor + tempUserList;
 								userDBClass.DocumentId = documentOfDB;
 								ifIsSuccess = await dBOperation.UpdateDataInDB(userDBClass, dBDefinition.UserCollection, documentOfDB);
 							}

@@ -155,19 +155,19 @@ namespace ZentaRa.AppPages.Forms.FormsPages
             layout.Children.Add(gridIntestation);
 
             //-----------------DATE, ADD SAMPLE DATE-----------------------//
-            var ccl = new Grid
+            var dateGrid = new Grid
             {
                 ColumnDefinitions = { new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Star) },
                 Style = gridStyle
             };
-            ccl.Children.Add(Place(new Label { Text = "Data campione: ", VerticalTextAlignment = TextAlignment.Center }, 0, 0));
+            dateGrid.Children.Add(Place(new Label { Text = "Data campione: ", VerticalTextAlignment = TextAlignment.Center }, 0, 0));
 
             dtpSampleDate = new DatePicker { WidthRequest = 100, HorizontalOptions = LayoutOptions.EndAndExpand };
             dtpSampleDate.SetBinding(DatePicker.DateProperty, "Samples_Date");
             //---------------------CONDIZIONE PER L ABILITAZIONE ENTRY-----------------------//
             BindEnabled(dtpSampleDate);
-            ccl.Children.Add(Place(dtpSampleDate, 0, 1));
-            layout.Children.Add(ccl);
+            dateGrid.Children.Add(Place(dtpSampleDate, 0, 1));
+            layout.Children.Add(dateGrid);
 
             //-----------------ADD AND CHANGE PRODUCT, HIBRIT-----------------------//
             var productGrid = new Grid

@@ -75,8 +75,8 @@ public partial class NormailSoilFormPage : ContentView
     private async Task<ObservableCollection<Codici_Colture_Culturali>> CreateCollectionToAdd()
     {
         ObservableCollection<Codici_Colture_Culturali> listToPass = new ObservableCollection<Codici_Colture_Culturali>();
-        var list = Preferences.Get("lineNumber", 0);
-        for (int i = 0; i <= list; i++) 
+        var lineNumber = Preferences.Get("lineNumber", 0);
+        for (int i = 0; i <= lineNumber; i++) 
         {
             if (string.IsNullOrWhiteSpace(Preferences.Get("lineEntryTitle" + i, "")))
                 continue;

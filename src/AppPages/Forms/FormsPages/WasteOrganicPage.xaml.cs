@@ -65,7 +65,7 @@ public partial class WasteOrganicPage : ContentView
 		if (wasteOrganicWRClass != null)
 		{
 			this.wasteOrganicWRClassProv = wasteOrganicWRClass;
-			BindingContext = (WasteOrganicWRClass)wasteOrganicWRClass;
+			BindingContext = wasteOrganicWRClass;
 
 			if (!string.IsNullOrEmpty(wasteOrganicWRClass.Contact_Code) && !string.IsNullOrEmpty(wasteOrganicWRClass.Contact_Name))
 			{
@@ -138,7 +138,7 @@ public partial class WasteOrganicPage : ContentView
 					break;
 						
 				Camera.CameraPage camera = new Camera.CameraPage();
-				camera.GetScannerView.BarcodesDetected += bdw;
+				camera.GetScannerView.BarcodesDetected += OnBarcodesDetected;
 				await Navigation.PushAsync(camera);
 						
 
@@ -147,9 +147,9 @@ public partial class WasteOrganicPage : ContentView
 		}
 	}
 
-	void bdw(object sender, ZXing.Net.Maui.BarcodeDetectionEventArgs e)
+	void OnBarcodesDetected(object sender, ZXing.Net.Maui.BarcodeDetectionEventArgs e)
 	{
-		((ZXing.Net.Maui.Controls.CameraBarcodeReaderView)sender).BarcodesDetected -= bdw;
+		((ZXing.Net.Maui.Controls.CameraBarcodeReaderView)sender).BarcodesDetected -= OnBarcodesDetected;
 		Dispatcher.Dispatch(() =>
 		{
 			txtReference.Text = e.Results[0].Value;
