@@ -290,10 +290,9 @@ public partial class NormailSoilFormPage : ContentView
 
         bool ifVisualized = txtFieldName.IsEnabled == false ? true : false;
 
-        string lat = latitude, lon = longitude;
         bool ifLock = txtFieldName.IsEnabled == true ? true : false;
 
-        MapsPage goToMapsPage = new MapsPage(reference, fieldName, documentId, null, ifVisualized, lat, lon, ifLock, dtpSampleDate.Date.Year);
+        MapsPage goToMapsPage = new MapsPage(reference, fieldName, documentId, null, ifVisualized, latitude, longitude, ifLock, dtpSampleDate.Date.Year);
         goToMapsPage.GetbtnGet.Clicked += (source, args) =>
         {
             bool isRetrieved = false;
