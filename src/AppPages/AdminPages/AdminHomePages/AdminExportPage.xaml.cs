@@ -35,24 +35,24 @@ public partial class AdminExportPage : ContentPage
 
     private async void btnExcel_Clicked(object sender, EventArgs e)
     {
-        var existingFile = new MessageBoxClass();
-        var exportName = existingFile.ExportName();
+        var messageBox = new MessageBoxClass();
+        var exportName = messageBox.ExportName();
         var result = await DisplayPromptAsync(exportName[0], exportName[1]);
         if (!string.IsNullOrEmpty(result))
         {
-            var bools = true;
+            var success = true;
             var db = new DBDefinition();
             var export = new ExportClass();
             if (collectionName == db.SoilCollection)
-                bools = await export.ExportSamplesSoil(result, soilDBClasses);
+                success = await export.ExportSamplesSoil(result, soilDBClasses);
             else if (collectionName == db.TACCollection)
-                bools = await export.ExportSamplesTAC(result, tacDBClasses);
+                success = await export.ExportSamplesTAC(result, tacDBClasses);
             else if (collectionName == db.ForageMonitoringCollection)
-                bools = await export.ExportSamplesForageMonitoring(result, forageMonitoringClasses);
+                success = await export.ExportSamplesForageMonitoring(result, forageMonitoringClasses);
             else if (collectionName == db.WasteOrganicCollection)
-                bools = await export.ExportSamplesWasteOrganic(result, wasteOrganicDBClasses);
-            var newfile = bools ? existingFile.SuccessProcess() : existingFile.ErrorDuringProcess();
-            await DisplayAlert(newfile[0], newfile[1], newfile[2]);
+                success = await export.ExportSamplesWasteOrganic(result, wasteOrganicDBClasses);
+            var message = success ? messageBox.SuccessProcess() : messageBox.ErrorDuringProcess();
+            await DisplayAlert(message[0], message[1], message[2]);
         }
     }
 

@@ -92,7 +92,7 @@ public partial class AdminFindSamplePage : ContentPage
 							var qsnapshot = result.First();
 							ModelClass.DevelopModel.CompleteCompanyModel? completeCompanyModel = null;
 
-							DefaultClass.Develop.CompleteCompany discf = new DefaultClass.Develop.CompleteCompany();
+							DefaultClass.Develop.CompleteCompany completeCompanyClass = new DefaultClass.Develop.CompleteCompany();
 
 							if (sampleExist == dbDefinition.SoilCollection)
 							{
@@ -106,7 +106,7 @@ public partial class AdminFindSamplePage : ContentPage
 
 								ModelClass.SamplesWaitingRoom.NormalSoilWRClass soilClass = qsnapshot.ConvertTo<ModelClass.SamplesWaitingRoom.NormalSoilWRClass>();
 
-								completeCompanyModel = await discf.GetCompanyFromDocumentID(sampleClass.Contact_Document);
+								completeCompanyModel = await completeCompanyClass.GetCompanyFromDocumentID(sampleClass.Contact_Document);
 								if (completeCompanyModel != null)
 								{
 									soilClass.Contact_Code = completeCompanyModel.Company_Code;
@@ -147,7 +147,7 @@ public partial class AdminFindSamplePage : ContentPage
 
 								ModelClass.SamplesWaitingRoom.TACWRClass tacClass = qsnapshot.ConvertTo<ModelClass.SamplesWaitingRoom.TACWRClass>();
 
-								completeCompanyModel = await discf.GetCompanyFromDocumentID(sampleClass.Contact_Document);
+								completeCompanyModel = await completeCompanyClass.GetCompanyFromDocumentID(sampleClass.Contact_Document);
 								if (completeCompanyModel != null)
 								{
 									tacClass.Contact_Code = completeCompanyModel.Company_Code;
@@ -187,7 +187,7 @@ public partial class AdminFindSamplePage : ContentPage
 
 								ModelClass.SamplesWaitingRoom.ForageWRClass fgClass = qsnapshot.ConvertTo<ModelClass.SamplesWaitingRoom.ForageWRClass>();
 
-								completeCompanyModel = await discf.GetCompanyFromDocumentID(sampleClass.Contact_Document);
+								completeCompanyModel = await completeCompanyClass.GetCompanyFromDocumentID(sampleClass.Contact_Document);
 								if (completeCompanyModel != null)
 								{
 									System.Console.WriteLine($"Contact_Code:{completeCompanyModel.Company_Code}; Company_Name:{completeCompanyModel.Company_Name};");
@@ -230,7 +230,7 @@ public partial class AdminFindSamplePage : ContentPage
 
 								ModelClass.SamplesWaitingRoom.WasteOrganicWRClass woClass = qsnapshot.ConvertTo<ModelClass.SamplesWaitingRoom.WasteOrganicWRClass>();
 
-								completeCompanyModel = await discf.GetCompanyFromDocumentID(sampleClass.Contact_Document);
+								completeCompanyModel = await completeCompanyClass.GetCompanyFromDocumentID(sampleClass.Contact_Document);
 								if (completeCompanyModel != null)
 								{
 									woClass.Contact_Code = completeCompanyModel.Company_Code;

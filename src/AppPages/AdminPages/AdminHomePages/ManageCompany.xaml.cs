@@ -53,14 +53,14 @@ namespace ZentaRa.AppPages.AdminPages.AdminHomePages
                     DBDefinition defDB = new DBDefinition();
                     DBOperation db = new DBOperation();
 
-                    var tekCompanies = await db.GetCollectionUsingWhere(defDB.CompanyCollection, result[0], result[1], null);
+                    var querySnapshot = await db.GetCollectionUsingWhere(defDB.CompanyCollection, result[0], result[1], null);
 
-                    if (tekCompanies != null)
+                    if (querySnapshot != null)
                     {
                         CompanyAdapt companyAdapt = new CompanyAdapt();
                         companyClasses = new List<CompanyClass>();
 
-                        foreach (var docs in tekCompanies)
+                        foreach (var docs in querySnapshot)
                         {
                             CompanyClass comp = companyAdapt.GetCompanyClassFromModel(docs.ConvertTo<CompanyModel>());
                             if (companyClasses.Where(x => x.Sampler_Document == comp.Sampler_Document).Count() > 0)
@@ -71,8 +71,7 @@ namespace ZentaRa.AppPages.AdminPages.AdminHomePages
                             }
                             else
                             {
-                                var comp1 = await companyAdapt.GetSamplerFromDocument(comp);
-                                comp = comp1;
+                                comp = await companyAdapt.GetSamplerFromDocument(comp);
                             }
                             if (comp != null)
                             {
@@ -142,11 +141,11 @@ namespace ZentaRa.AppPages.AdminPages.AdminHomePages
 
         private async void GridTapGesture_Tapped(object sender, TappedEventArgs e)
         {
-            Grid selinviG = sender as Grid;
+            Grid grid = sender as Grid;
 
-            if (companyClasses.Where(x => x.DocumentId == selinviG.ClassId).Count() > 0)
+            if (companyClasses.Where(x => x.DocumentId == grid.ClassId).Count() > 0)
             {
-                await Navigation.PushAsync(new CompanyPage(companyClasses.Where(x => x.DocumentId == selinviG.ClassId).First(), credentialList, true));
+                await Navigation.PushAsync(new CompanyPage(companyClasses.Where(x => x.DocumentId == grid.ClassId).First(), credentialList, true));
             }
         }
 

@@ -44,15 +44,15 @@ public partial class NewForageListPage : ContentPage
 
             SQLiteAsyncConnection db = sqliteDBClass.QueryConfigWaitingRoom();
 
-            List<ForageWRClass> fields = await db.Table<ForageWRClass>()
+            List<ForageWRClass> results = await db.Table<ForageWRClass>()
                                                 .Where(c => c.IsInWaitingRoom == false && c.Status != ddClass.Status_Delete)
                                                 .ToListAsync();
 
-            forageWRClassResults = fields;
+            forageWRClassResults = results;
 
             forageWRClass.Clear();
-            foreach (ForageWRClass aws in forageWRClassResults)
-                forageWRClass.Add(aws);
+            foreach (ForageWRClass result in forageWRClassResults)
+                forageWRClass.Add(result);
 
             if (forageWRClass.Count > 0)
             {
@@ -132,15 +132,15 @@ public partial class NewForageListPage : ContentPage
             bool foundSameReference = false;
             int indexNumber = 0;
             string[] list = new string[forageWRClassResults.Count];
-            foreach (ForageWRClass lbaw in forageWRClassResults)
+            foreach (ForageWRClass item in forageWRClassResults)
             {
-                if (list.Take(indexNumber).Contains(lbaw.Reference))
+                if (list.Take(indexNumber).Contains(item.Reference))
                 {
                     foundSameReference = true;
                     break;
                 }
 
-                list[indexNumber] = lbaw.Reference;
+                list[indexNumber] = item.Reference;
                 indexNumber += 1;
             }
 
