@@ -38,8 +38,7 @@ namespace ZentaRa.AppPages.AdminPages
 
                 if (await credentialProp.Where(c => c.IsAdminLogin == true).CountAsync() > 0)
                 {
-                    CredentialClass cred = await credentialProp.Where(c => c.IsAdminLogin == true).FirstAsync();
-                    credentialClass = cred;
+                    credentialClass = await credentialProp.Where(c => c.IsAdminLogin == true).FirstAsync();
 
                     if (credentialClass != null)
                     {

@@ -90,7 +90,7 @@ public partial class DefaultSamplePage : ContentPage
 
         if (int.TryParse(txtNSamples.Text, out int res))
         {
-            if (res > 0 && res < Convert.ToInt32(101))
+            if (res > 0 && res < 101)
             {
                 DefaultDefinitionClass ddClass = new();
                 SQLiteDBClass dbClass = new();
