@@ -35,9 +35,9 @@ public partial class FirstLoadingPage : ContentPage
             if (
                 DateTime.TryParse(
                     Preferences.Get(acpc.WhenToLoginAgain, passCheck).ToString(),
-                    out DateTime now))
+                    out DateTime whenToLoginAgain))
             {
-                passCheck = now;
+                passCheck = whenToLoginAgain;
             }
         }
 

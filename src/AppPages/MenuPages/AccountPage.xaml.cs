@@ -53,9 +53,9 @@ public partial class AccountPage : ContentPage
             ImageButton? button = sender as ImageButton;
             button.IsEnabled = false;
 
-            var result = new DefaultClass.Develop.PermissionQuery();
+            var permissionQuery = new DefaultClass.Develop.PermissionQuery();
 
-            if (await result.CheckPermissionStorageRead() is PermissionStatus.Granted)
+            if (await permissionQuery.CheckPermissionStorageRead() is PermissionStatus.Granted)
             {
                 FileResult? fileResult = await MediaPicker.PickPhotoAsync(new MediaPickerOptions { Title = "Seleziona Foto" });
 

@@ -44,8 +44,8 @@ public partial class WaitingRoomPage : ContentPage
             sklList.IsVisible = false;
 
 
-            SQLiteDBClass SQLiteConnection = new SQLiteDBClass();
-            List<WaitingRoomClass> Temp = await SQLiteConnection
+            SQLiteDBClass sqliteDBClass = new SQLiteDBClass();
+            List<WaitingRoomClass> Temp = await sqliteDBClass
                 .QueryConfigWaitingRoom()
                 .Table<WaitingRoomClass>()
                 .Where(x => x.Status == ddClass.Status_Active &&

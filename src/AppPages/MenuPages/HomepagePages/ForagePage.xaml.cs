@@ -100,7 +100,7 @@ public partial class ForagePage : ContentPage
     }
 
     /// <summary>
-    /// Offset 2: Text change detect when user typing it
+    /// Text change detect when user typing it
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
@@ -109,7 +109,7 @@ public partial class ForagePage : ContentPage
         SearchFilter(txtSearchbar.Text.ToLower());
     }
     /// <summary>
-    /// Offset 3 : Search filter with bar text
+    /// Search filter with bar text
     /// </summary>
     /// <param name="searchText"></param>
     private void SearchFilter(string searchText)
@@ -165,7 +165,7 @@ public partial class ForagePage : ContentPage
     }
 
     /// <summary>
-    /// Offset 4 : Construct collection view by headers
+    /// Construct collection view by headers
     /// </summary>
     /// <param name="forages"></param>
     /// <returns></returns>
@@ -175,7 +175,7 @@ public partial class ForagePage : ContentPage
     }
 
     /// <summary>
-    /// Offset 5 : Collection view tapped
+    /// Collection view tapped
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
@@ -188,7 +188,7 @@ public partial class ForagePage : ContentPage
     }
 
     /// <summary>
-    /// Offset 6 : Button filter, opens the page to filter by sampler
+    /// Button filter, opens the page to filter by sampler
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>

@@ -64,7 +64,6 @@ public partial class MenuListCompanyPage : ContentPage
 
             if (await dbConnection.TestConnection())
             {
-                DefaultClass.ApplicationCurrentProprietiesClass user = new DefaultClass.ApplicationCurrentProprietiesClass();
 
                 List<ModelClass.DevelopModel.CompleteCompanyModel> companiesList = new List<ModelClass.DevelopModel.CompleteCompanyModel>();
                 List<ModelClass.DevelopModel.CompleteSamplerModel> samplersList = new List<ModelClass.DevelopModel.CompleteSamplerModel>();

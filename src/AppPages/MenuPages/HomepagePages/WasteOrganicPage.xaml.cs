@@ -151,7 +151,7 @@ public partial class WasteOrganicPage : ContentPage
         var grid = sender as Grid;
         var data = grid.BindingContext as WasteOrganicDBClass;
 
-        var test = new WasteOrganicWRClass
+        var wasteOrganicWRClass = new WasteOrganicWRClass
         {
             Contact_Code = data.Contact_Code,
             Contact_Name = data.Contact_Name,
@@ -165,7 +165,7 @@ public partial class WasteOrganicPage : ContentPage
 
         DefaultDefinitionClass def = new DefaultDefinitionClass();
 
-        await Navigation.PushAsync(new GlobalPage(def.WasteOrganic, test));
+        await Navigation.PushAsync(new GlobalPage(def.WasteOrganic, wasteOrganicWRClass));
     }
 
     private async void btnFilter_Clicked(object sender, EventArgs e)
@@ -173,8 +173,8 @@ public partial class WasteOrganicPage : ContentPage
         CompanyFilterPage companyFilterPage = new CompanyFilterPage(samplers, filter);
         companyFilterPage.CheckBoxFilter.CheckedChanged += (c, args) =>
         {
-            CheckBox test = c as CheckBox;
-            filter = test.ClassId;
+            CheckBox check = c as CheckBox;
+            filter = check.ClassId;
 
             SearchFilter(txtSearchbar.Text);
             Navigation.PopAsync();
