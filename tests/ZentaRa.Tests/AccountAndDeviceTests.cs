@@ -10,7 +10,7 @@ using ZentaRa.AppPages.ModelClass;
 
 namespace ZentaRa.Tests;
 
-/// <summary>Jobs 17–24: profile photo, companies, map / permission / update settings, barcode scan, TAC photo, samples map.</summary>
+/// <summary>Profile photo, companies, map / permission / update settings, barcode scan, TAC photo, samples map.</summary>
 public class AccountAndDeviceTests
 {
     static readonly byte[] Photo = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3, 4 };
@@ -66,7 +66,7 @@ public class AccountAndDeviceTests
         return Assert.IsType<MapsPage>(phone.Page).FindByName<Map>("map");
     }
 
-    // Job 17: the photo picked on the account page (sampler) or the admin page reaches CredentialCollection and SQLite, and is shown.
+    // The photo picked on the account page (sampler) or the admin page reaches CredentialCollection and SQLite, and is shown.
     [Theory]
     [InlineData("mario.rossi@example.it", "Campioni2026", "c-rossi")]
     [InlineData("anna.bianchi@example.it", "Gestione2026", "c-bianchi")]
@@ -99,7 +99,7 @@ public class AccountAndDeviceTests
         Assert.Equal(Photo, Shown(main.Children[2].FindByName<ImageButton>("imgAccount").Source));
     }
 
-    // Job 18: an admin creates a company shared with a second sampler; that sampler finds it under "Le mie aziende" after the next sync.
+    // An admin creates a company shared with a second sampler; that sampler finds it under "Le mie aziende" after the next sync.
     [Fact]
     public void AdminCreatesSharedCompanyAndSamplerGetsIt()
     {
@@ -128,7 +128,7 @@ public class AccountAndDeviceTests
         Assert.Contains("Cascina Nuova", row.Descendants().OfType<Label>().Select(l => l.DisplayedText));
     }
 
-    // Job 18, edit branch: renaming keeps the same document, also one removed from the console meanwhile; unticking a sampler removes the share.
+    // Editing a company: renaming keeps the same document, also one removed from the console meanwhile; unticking a sampler removes the share.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -155,7 +155,7 @@ public class AccountAndDeviceTests
         Assert.Empty(phone.Documents("CompanyShareCollection"));
     }
 
-    // Job 18, error path: a company without code, name and sampler is not saved and the missing fields are named.
+    // A company without code, name and sampler is not saved and the missing fields are named.
     [Fact]
     public void IncompleteCompanyIsNotSaved()
     {
@@ -169,7 +169,7 @@ public class AccountAndDeviceTests
         Assert.Empty(phone.Documents("CompanyCollection"));
     }
 
-    // Job 18, the sampler's list: today's samples per company and the search.
+    // The sampler's company list: today's samples per company and the search.
     [Fact]
     public void CompanyListCountsTodaysSamplesAndSearches()
     {
@@ -191,7 +191,7 @@ public class AccountAndDeviceTests
         Assert.False(phone.Find<CollectionView>("collectionView").IsVisible);
     }
 
-    // Job 19: the map style chosen in the settings is kept and used by the KML import map and the field map.
+    // The map style chosen in the settings is kept and used by the KML import map and the field map.
     [Fact]
     public void ChosenMapStyleIsUsedByTheMaps()
     {
@@ -215,7 +215,7 @@ public class AccountAndDeviceTests
         Assert.Equal(MapType.Street, FieldMap(phone, main).MapType);
     }
 
-    // Job 20: the permissions page shows each granted permission switched on and locked, without asking anything.
+    // The permissions page shows each granted permission switched on and locked, without asking anything.
     [Fact]
     public void PermissionsPageShowsGrantedPermissionsLocked()
     {
@@ -229,7 +229,7 @@ public class AccountAndDeviceTests
         Assert.Empty(StandIn.Shown);
     }
 
-    // Job 21: "Controlla aggiornamenti" opens the app's page in the store.
+    // "Controlla aggiornamenti" opens the app's page in the store.
     [Fact]
     public void CheckForUpdatesOpensStore()
     {
@@ -239,7 +239,7 @@ public class AccountAndDeviceTests
         Assert.Equal("https://play.google.com/store/apps/details?id=com.zentara.app", Assert.Single(StandIn.Opened));
     }
 
-    // Job 21 at start-up: a minimum version above the app's 1100 stops loading and opens the store; at or below it loading goes on.
+    // At start-up, a minimum version above the app's 1100 stops loading and opens the store; at or below it loading goes on.
     [Theory]
     [InlineData(1200, true)]
     [InlineData(1100, false)]
@@ -252,7 +252,7 @@ public class AccountAndDeviceTests
         if (mustUpdate) Assert.Equal("È necessario scaricare gli aggiornamenti..", Assert.IsType<LoadingPage>(phone.Page).FindByName<Label>("lblDownloading").Text);
     }
 
-    // Job 22: the scan button of the soil, forage and waste forms opens CameraPage; the barcode read becomes the sample reference,
+    // The scan button of the soil, forage and waste forms opens CameraPage; the barcode read becomes the sample reference,
     // and only CameraPage closes when the camera reports the barcode twice before the app handles it.
     [Theory]
     [InlineData("btnSoil", "btnNormalSoil")]
@@ -273,7 +273,7 @@ public class AccountAndDeviceTests
         Assert.DoesNotContain(form.Descendants().OfType<Label>(), l => l.Text == "RIF-2026-7");
     }
 
-    // Job 22, CameraPage itself: the torch lights only with the rear camera, turning to the front or reading a barcode puts it out.
+    // CameraPage itself: the torch lights only with the rear camera, turning to the front or reading a barcode puts it out.
     [Fact]
     public void CameraTorchFollowsCameraAndDetection()
     {
@@ -296,7 +296,7 @@ public class AccountAndDeviceTests
         Assert.False(reader.IsDetecting);
     }
 
-    // Job 23: the camera button of the TAC form opens the phone's camera and the form stays open.
+    // The camera button of the TAC form opens the phone's camera and the form stays open.
     [Fact]
     public void TacCameraButtonOpensCamera()
     {
@@ -309,7 +309,7 @@ public class AccountAndDeviceTests
         Assert.Empty(phone.Loop.Errors);
     }
 
-    // Job 24: the field map shows the company's sent samples, takes a point for the form, filters, and exports the pins as KML.
+    // The field map shows the company's sent samples, takes a point for the form, filters, and exports the pins as KML.
     [Fact]
     public void SamplesMapShowsFiltersAndExportsKml()
     {

@@ -12,7 +12,7 @@ using ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
 
 namespace ZentaRa.Tests;
 
-/// <summary>The admin's jobs (JOBS.md 25–31) and the rules under them.</summary>
+/// <summary>The admin's jobs and the rules under them.</summary>
 public class AdminTests
 {
     static readonly DateTime Day = new(2026, 1, 10, 0, 0, 0, DateTimeKind.Utc);

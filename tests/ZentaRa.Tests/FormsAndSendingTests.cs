@@ -13,7 +13,7 @@ using ZentaRa.AppPages.ModelClass.SamplesWaitingRoom;
 
 namespace ZentaRa.Tests;
 
-/// <summary>Jobs 9–16 of JOBS.md §3: the four sample forms, sending drafts, one sample, the waiting room, KML import.</summary>
+/// <summary>The four sample forms, sending drafts, one sample, the waiting room, KML import.</summary>
 public class FormsAndSendingTests
 {
     static readonly string Today = DateTime.UtcNow.ToString("yyyy-MM-dd") + "T00:00:00Z";
